@@ -1,0 +1,325 @@
+using System;
+using System.IO;
+using System.Security.Cryptography;
+
+namespace App.Hardware
+{
+    internal sealed partial class CipherHelper
+    {
+
+        public CipherHelper()
+        {
+            primaryHex = StringTable.Strings.Get(920);
+            keyHex = StringTable.Strings.Get(988);
+            fallbackHex = StringTable.Strings.Get(1024);
+            ivHex = StringTable.Strings.Get(1092);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal void Initialize()
+        {
+            String text = StringTable.Strings.Get(862);
+            while (GetLength(text) == 12)
+            {
+                    text = (String)CombineStrings(text, StringTable.Strings.Get(914));
+                return;
+            }
+        }
+
+
+            static object cachedDeviceId;
+            static bool cachedText1Ready = false;
+
+            public byte[] ReadDecryptedFile(string path, bool useFallback)
+            {
+                using (System.IO.FileStream fileStream = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read))
+                {
+                    byte[] encBuffer = new byte[fileStream.Length];
+                    fileStream.Read(encBuffer, 0, encBuffer.Length);
+                    using (System.IO.MemoryStream memoryStream = new System.IO.MemoryStream())
+                    {
+                        memoryStream.Write(encBuffer, 0, encBuffer.Length);
+                        fileStream.Close();
+                        return EncryptStream(memoryStream, useFallback);
+                    }
+                }
+            }
+        
+        static object cachedPnpId;
+        static bool cachedText2Ready = false;
+
+            public void EncryptResourceToFile(string content, string outputPath)
+            {
+                using (System.IO.MemoryStream memoryStream = new System.IO.MemoryStream())
+                {
+                    byte[] contentBytes = (byte[])GetBytes(GetEncoding(), content);
+                    memoryStream.Write(contentBytes, 0, contentBytes.Length);
+                    byte[] encBytes = EncryptStream(memoryStream, true);
+                    CreateDirectory(GetDirectoryName(outputPath));
+                    using (System.IO.FileStream fileStream = new System.IO.FileStream(outputPath, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite))
+                    {
+                        fileStream.Write(encBytes, 0, encBytes.Length);
+                        fileStream.Close();
+                    }
+                }
+            }
+        
+        static object cachedAdapterMessage;
+        static bool adapterMessageLoaded = false;
+
+            public string DecryptFileToText(string path)
+            {
+                using (System.IO.FileStream fileStream = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read))
+                {
+                    byte[] buffer = new byte[fileStream.Length];
+                    fileStream.Read(buffer, 0, buffer.Length);
+                    using (System.IO.MemoryStream memoryStream = new System.IO.MemoryStream())
+                    {
+                        memoryStream.Write(buffer, 0, buffer.Length);
+                        byte[] plainBytes = DecryptStreamWithSettings(memoryStream, true);
+                        fileStream.Close();
+                        return (string)GetString(GetEncoding(), plainBytes, 0, plainBytes.Length);
+                    }
+                }
+            }
+
+        
+        static object cachedHostName;
+        static bool cachedText4Ready = false;
+
+            public byte[] DecryptFileWithKey(string path, byte[] key)
+            {
+                using (System.IO.FileStream fileStream = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read))
+                {
+                    byte[] empBuffer = new byte[fileStream.Length];
+                    fileStream.Read(empBuffer, 0, empBuffer.Length);
+                    fileStream.Close();
+                    return DecryptBytes(empBuffer, key);
+                }
+            }
+
+
+        
+        static object cachedDriveSerial;
+        static bool cachedText5Ready = false;
+
+            public byte[] EncryptStream(System.IO.MemoryStream input, bool useFallback)
+            {
+                int stage = 0;
+                try
+                {
+                    string keyText = (String)primaryHex, ivText = (String)keyHex;
+                    if (useFallback) { keyText = (String)fallbackHex; ivText = (String)ivHex; }
+                    byte[] keyBytes = new byte[GetLength(keyText)];
+                    for (int i = 0; i < GetLength(keyText); i++) keyBytes[i] = ToByte(GetChar(keyText, i));
+                    byte[] ivBytes = new byte[GetLength(ivText)];
+                    for (int j = 0; j < GetLength(ivText); j++) ivBytes[j] = ToByte(GetChar(ivText, j));
+                    System.Security.Cryptography.SymmetricAlgorithm algorithm = (System.Security.Cryptography.SymmetricAlgorithm)CreateAlgorithm();
+                    SetMode(algorithm, System.Security.Cryptography.CipherMode.CBC);
+                    System.Security.Cryptography.ICryptoTransform transform = (System.Security.Cryptography.ICryptoTransform)CreateEncryptor(algorithm, keyBytes, ivBytes);
+                    System.IO.MemoryStream outputStream = new System.IO.MemoryStream();
+                    System.Security.Cryptography.CryptoStream cryptoStream = new System.Security.Cryptography.CryptoStream(outputStream, transform, System.Security.Cryptography.CryptoStreamMode.Write);
+                    byte[] inputBytes = (byte[])ToArray(input);
+                    cryptoStream.Write(inputBytes, 0, inputBytes.Length);
+                    FlushFinalBlock(cryptoStream);
+                    byte[] encBytes = (byte[])ToArray(outputStream);
+                    outputStream.Close();
+                    cryptoStream.Close();
+                    return encBytes;
+                }
+                catch (Exception ex)
+                {
+                    try
+                    {
+                        LogMessage(BuildMessage(StringTable.Strings.Get(1128), stage.ToString(), StringTable.Strings.Get(848), ex.ToString()));
+                    }
+                    catch
+                    {
+                    }
+                }
+                byte[] fallback = new byte[1];
+                return (fallback);
+            }
+
+            public byte[] EncryptBytesWithKey(byte[] data, byte[] iv, byte[] key)
+            {
+                int stage = 0;
+                try
+                {
+                    byte[] ivBytes = iv;
+                    byte[] keyBytes = key;
+                    System.Security.Cryptography.SymmetricAlgorithm algorithm = (System.Security.Cryptography.SymmetricAlgorithm)CreateAlgorithm();
+                    SetMode(algorithm, System.Security.Cryptography.CipherMode.CBC);
+                    System.Security.Cryptography.ICryptoTransform transform = (System.Security.Cryptography.ICryptoTransform)CreateEncryptor(algorithm, keyBytes, ivBytes);
+                    System.IO.MemoryStream outputStream = new System.IO.MemoryStream();
+                    System.Security.Cryptography.CryptoStream cryptoStream = new System.Security.Cryptography.CryptoStream(outputStream, transform, System.Security.Cryptography.CryptoStreamMode.Write);
+                    byte[] inputBytes = data;
+                    cryptoStream.Write(inputBytes, 0, inputBytes.Length);
+                    FlushFinalBlock(cryptoStream);
+                    byte[] encBytes = (byte[])ToArray(outputStream);
+                    outputStream.Close();
+                    cryptoStream.Close();
+                    return encBytes;
+                }
+                catch (Exception ex)
+                {
+                    try
+                    {
+                        LogMessage(BuildMessage(StringTable.Strings.Get(1128), stage.ToString(), StringTable.Strings.Get(848), ex.ToString()));
+                    }
+                    catch
+                    {
+                    }
+                }
+                byte[] fallback = new byte[1];
+                return (fallback);
+            }
+
+            public byte[] EncryptBytes(byte[] data, bool useFallback)
+            {
+                int stage = 0;
+                try
+                {
+                    string keyText = (String)primaryHex, ivText = (String)keyHex;
+                    if (useFallback) { keyText = (String)fallbackHex; ivText = (String)ivHex; }
+                    byte[] keyBytes = new byte[GetLength(keyText)];
+                    for (int i = 0; i < GetLength(keyText); i++) keyBytes[i] = ToByte(GetChar(keyText, i));
+                    byte[] ivBytes = new byte[GetLength(ivText)];
+                    for (int j = 0; j < GetLength(ivText); j++) ivBytes[j] = ToByte(GetChar(ivText, j));
+                    System.Security.Cryptography.SymmetricAlgorithm algorithm = (System.Security.Cryptography.SymmetricAlgorithm)CreateAlgorithm();
+                    SetMode(algorithm, System.Security.Cryptography.CipherMode.CBC);
+                    System.Security.Cryptography.ICryptoTransform transform = (System.Security.Cryptography.ICryptoTransform)CreateEncryptor(algorithm, keyBytes, ivBytes);
+                    System.IO.MemoryStream outputStream = new System.IO.MemoryStream();
+                    System.Security.Cryptography.CryptoStream cryptoStream = new System.Security.Cryptography.CryptoStream(outputStream, transform, System.Security.Cryptography.CryptoStreamMode.Write);
+                    byte[] inputBytes = data;
+                    cryptoStream.Write(inputBytes, 0, inputBytes.Length);
+                    FlushFinalBlock(cryptoStream);
+                    byte[] encBytes = (byte[])ToArray(outputStream);
+                    outputStream.Close();
+                    cryptoStream.Close();
+                    return encBytes;
+                }
+                catch (Exception ex)
+                {
+                    try
+                    {
+                        LogMessage(BuildMessage(StringTable.Strings.Get(1128), stage.ToString(), StringTable.Strings.Get(848), ex.ToString()));
+                    }
+                    catch
+                    {
+                    }
+                }
+                byte[] fallback = new byte[1];
+                return (fallback);
+            }
+
+            public byte[] DecryptStreamWithKey(System.IO.MemoryStream input, byte[] key, bool useFallback)
+            {
+                int stage = 0;
+                try
+                {
+                    string ivText = (String)keyHex;
+                    if (useFallback) ivText = (String)ivHex;
+                    byte[] keyBytes = key;
+                    byte[] ivBytes = new byte[GetLength(ivText)];
+                    for (int j = 0; j < GetLength(ivText); j++) ivBytes[j] = ToByte(GetChar(ivText, j));
+                    System.Security.Cryptography.SymmetricAlgorithm algorithm = (System.Security.Cryptography.SymmetricAlgorithm)CreateAlgorithm();
+                    SetMode(algorithm, System.Security.Cryptography.CipherMode.CBC);
+                    System.Security.Cryptography.ICryptoTransform transform = (System.Security.Cryptography.ICryptoTransform)CreateEncryptor(algorithm, keyBytes, ivBytes);
+                    System.IO.MemoryStream outputStream = new System.IO.MemoryStream();
+                    System.Security.Cryptography.CryptoStream cryptoStream = new System.Security.Cryptography.CryptoStream(outputStream, transform, System.Security.Cryptography.CryptoStreamMode.Write);
+                    byte[] inputBytes = (byte[])ToArray(input);
+                    cryptoStream.Write(inputBytes, 0, inputBytes.Length);
+                    FlushFinalBlock(cryptoStream);
+                    byte[] encBytes = (byte[])ToArray(outputStream);
+                    outputStream.Close();
+                    cryptoStream.Close();
+                    return encBytes;
+                }
+                catch (Exception ex)
+                {
+                    try
+                    {
+                        LogMessage(BuildMessage(StringTable.Strings.Get(1128), stage.ToString(), StringTable.Strings.Get(848), ex.ToString()));
+                    }
+                    catch
+                    {
+                    }
+                }
+                byte[] fallback = new byte[1];
+                return (fallback);
+            }
+
+        
+        static object cachedBoardSerial;
+        static bool boardSerialLoaded = false;
+
+            public byte[] DecryptFile(string path, bool useFallback)
+            {
+                using (System.IO.FileStream fileStream = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read))
+                {
+                    byte[] encBuffer = new byte[fileStream.Length];
+                    fileStream.Read(encBuffer, 0, encBuffer.Length);
+                    fileStream.Close();
+                    using (System.IO.MemoryStream memoryStream = new System.IO.MemoryStream())
+                    {
+                        memoryStream.Write(encBuffer, 0, encBuffer.Length);
+                        return DecryptStreamWithSettings(memoryStream, useFallback);
+                    }
+                }
+            }
+
+            public byte[] DecryptStreamWithSettings(System.IO.MemoryStream input, bool useFallback)
+            {
+
+                try
+                {
+                    string keyText = (String)primaryHex, ivText = (String)keyHex;
+                    if (useFallback) { keyText = (String)fallbackHex; ivText = (String)ivHex; }
+                    byte[] keyBytes = new byte[GetLength(keyText)];
+                    for (int i = 0; i < GetLength(keyText); i++) keyBytes[i] = ToByte(GetChar(keyText, i));
+                    byte[] ivBytes = new byte[GetLength(ivText)];
+                    for (int j = 0; j < GetLength(ivText); j++) ivBytes[j] = ToByte(GetChar(ivText, j));
+                    System.Security.Cryptography.SymmetricAlgorithm algorithm = (System.Security.Cryptography.SymmetricAlgorithm)CreateAlgorithm();
+                    SetMode(algorithm, System.Security.Cryptography.CipherMode.CBC);
+                    System.Security.Cryptography.ICryptoTransform transform = (System.Security.Cryptography.ICryptoTransform)CreateDecryptor(algorithm, keyBytes, ivBytes);
+                    System.IO.MemoryStream outputStream = new System.IO.MemoryStream();
+                    System.Security.Cryptography.CryptoStream cryptoStream = new System.Security.Cryptography.CryptoStream(outputStream, transform, System.Security.Cryptography.CryptoStreamMode.Write);
+                    byte[] inputBytes = (byte[])ToArray(input);
+                    cryptoStream.Write(inputBytes, 0, inputBytes.Length);
+                    FlushFinalBlock(cryptoStream);
+                    byte[] plainBytes = (byte[])ToArray(outputStream);
+                    outputStream.Close();
+                    cryptoStream.Close();
+                    return plainBytes;
+                }
+                catch
+                {
+                }
+                byte[] fallback = new byte[1];
+                return (fallback);
+            }
+
+        
+            object primaryHex = "TYIqwH0RIW+MICFLBkI/vw==";
+            object fallbackHex = "ZEu7pojBUgMPVQ7TiZnwFA==";
+            object keyHex = "DF2TX8CJwHxQ+fCVBVrjCA==";
+            object ivHex = "4DENgL7tSRAZzSn1/1gQMA==";
+            static object cachedMacAddress;
+            static bool cachedText7Ready = false;
+            static object cachedText8;
+            static bool cachedText8Ready = false;
+            static object cachedPropertyValue;
+            static bool cachedPropertyLoaded = false;
+            static object cachedSystemValue;
+            static bool cachedSystemValueLoaded = false;
+            static object cachedArgumentString;
+            static bool cachedArgumentStringLoaded = false;
+            static object cachedText12;
+            static bool cachedText12Ready = false;
+            static object cachedText13;
+            static bool cachedText13Ready = false;
+            static object cachedText14;
+            static bool cachedText14Ready = false;
+    }
+}

@@ -1,0 +1,30 @@
+using System;
+using System.Drawing.Design;
+using System.ComponentModel;
+using System.Windows.Forms;
+namespace NetworkLib
+{
+    public class SignalOffsetEditor : UITypeEditor
+    {
+        public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
+        {
+            return UITypeEditorEditStyle.Modal;
+        }
+        public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
+        {
+            MessageGrid meg = new MessageGrid();
+            BusDataElement element = context.Instance as BusDataElement;
+            // The grid opens with default values, not the signal's current start bit or length, so
+            // confirming always overwrites both.
+            bool res = meg.ShowDialog() == DialogResult.OK;
+            if (res)
+            {
+                element.Length = meg.Length;
+                element.StartBit = meg.StartBit;
+                return meg.StartBit;
+            }
+            // On cancel the stored start bit is returned, so the property keeps its current value.
+            return element.StartBit;
+        }
+    }
+}
