@@ -106,7 +106,7 @@ namespace NetworkLib
             // A null or empty description throws ArgumentException, so every value that gets built
             // carries a readable name.
             if (IsEmptyDescription(_description))
-                throw new ArgumentException(global::StringTable.Strings.iAGT7PZUW(108), global::StringTable.Strings.iAGT7PZUW(190));
+                throw new ArgumentException(global::StringTable.Strings.Get(108), global::StringTable.Strings.Get(190));
             u = _description;
             t = _value;
         }
@@ -117,7 +117,7 @@ namespace NetworkLib
         /// </summary>
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override string ToString()
-            => (string)FormatString(global::StringTable.Strings.iAGT7PZUW(218), Type, EnumValue, EnumDescription);
+            => (string)FormatString(global::StringTable.Strings.Get(218), Type, EnumValue, EnumDescription);
 
         /// <summary>
         /// LicenseManager.Validate throws when no valid licence is found. Inside a static

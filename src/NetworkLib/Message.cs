@@ -108,7 +108,7 @@ namespace NetworkLib
 			set
 			{
 				this.name = value;
-				base.NofityPropertyChanged(StringTable.Strings.iAGT7PZUW(316));
+				base.NofityPropertyChanged(StringTable.Strings.Get(316));
 			}
 		}
 		[TextAttribute("Description")]

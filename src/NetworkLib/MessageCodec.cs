@@ -61,9 +61,9 @@ namespace NetworkLib
           else
           {
             clamped = true;
-            // The (ulong) cast of a negative double is unspecified in C#, so the clamped bits rely
-            // on the mask below.
-            value = (ulong) (-1.0 * Power(2.0, GetLength(element) - 1));
+            // Cast through long, as a negative double cast straight to ulong is unspecified in C#;
+            // the mask below keeps the length bits.
+            value = (ulong) (long) (-1.0 * Power(2.0, GetLength(element) - 1));
           }
         }
         else if (num >= Power(2.0, GetLength(element) - 1))
@@ -117,7 +117,7 @@ namespace NetworkLib
       {
         bool flag = GetStartBit(element) % 8 != 0;
         if (flag)
-          num1 = (GetStartBit(element) + GetLength(element)) / 8 - GetStartBit(element) / 8 + 1;
+          num1 = (GetStartBit(element) + GetLength(element) - 1) / 8 - GetStartBit(element) / 8 + 1;
         else
           num1 = (int) Ceil((double) GetLength(element) / 8.0);
       }
@@ -205,7 +205,7 @@ namespace NetworkLib
         byte[] numArray1 = new byte[num1];
         byte[] numArray2 = new byte[num1];
         for (int index2 = 0; index2 < numArray1.Length; ++index2)
-          numArray1[index2] = data[GetStartBit(element) / 8 + index2];
+          numArray1[index2] = data[(flag1 ? GetOffset(element) : GetStartBit(element)) / 8 + index2];
         if (GetByteOrder(element) == ByteOrder.BigEndian)
         {
           for (int index3 = 0; index3 < numArray1.Length; ++index3)

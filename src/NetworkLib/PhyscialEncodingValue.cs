@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using SmartCore.Communication.DataAbstractLayer;
 using SmartFrameWork;
 
 namespace NetworkLib

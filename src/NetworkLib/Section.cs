@@ -28,7 +28,7 @@ namespace NetworkLib
             // Each instance takes the next value of a static counter shared by all instances, so
             // names are unique only within one process run. The increment is not atomic, so
             // concurrent construction can repeat a number.
-            this.Name = Strings.iAGT7PZUW(832) + (count++).ToString();
+            this.Name = Strings.Get(832) + (count++).ToString();
 
         }
 

@@ -23,7 +23,7 @@ namespace App.Hardware
                 AddPropertyValue(section, item, StringTable.Strings.Get(1202));
                 AddPropertyValue(section, item, StringTable.Strings.Get(1230));
                 AddPropertyValue(section, item, StringTable.Strings.Get(1248));
-                AddSection(GetSections(report), section);
+                GraphFile.AddSetting(GetSections(report), section);
                 // Leaving this break out would add one section per instance and change the report
                 // whenever hardware count differs.
                 break;
@@ -35,7 +35,7 @@ namespace App.Hardware
             {
                 ReportSection section = new ReportSection(StringTable.Strings.Get(1320));
                 AddPropertyValue(section, item, StringTable.Strings.Get(1202));
-                AddSection(GetSections(report), section);
+                GraphFile.AddSetting(GetSections(report), section);
                 break;
             }
 
@@ -47,7 +47,7 @@ namespace App.Hardware
                 AddPropertyValue(section, item, StringTable.Strings.Get(1202));
                 AddPropertyValue(section, item, StringTable.Strings.Get(316));
                 AddPropertyValue(section, item, StringTable.Strings.Get(1390));
-                AddSection(GetSections(report), section);
+                GraphFile.AddSetting(GetSections(report), section);
                 break;
             }
 
@@ -66,9 +66,9 @@ namespace App.Hardware
             // A null value is stored as an empty string, so the key is always present and the
             // section layout stays fixed.
             if (value != null)
-                AddSectionKey(section, key, value.ToString(), "");
+                GraphFile.UpdateSetting(section, key, value.ToString(), "");
             else
-                AddSectionKey(section, key, "", "");
+                GraphFile.UpdateSetting(section, key, "", "");
         }
 
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -88,7 +88,7 @@ namespace App.Hardware
             }
 
             byte[] digest = hash.ComputeHash(data);
-            return (string)ToHexString(digest);
+            return (string)BytesToHex(digest);
         }
 
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -230,6 +230,121 @@ namespace App.Hardware
             }
 
             return key;
+        }
+
+        [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static object GetSections(object report)
+        {
+            return ((GraphFile)report).Sections;
+        }
+
+        [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static void SaveReport(object report, object writer)
+        {
+            ((GraphFile)report).Save((TextWriter)writer);
+        }
+
+        [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static object CreateFallbackHash()
+        {
+            return new SHA256Managed();
+        }
+
+        /// <summary>
+        /// Two upper-case hex digits a byte.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static object BytesToHex(object value)
+        {
+            return System.BitConverter.ToString((byte[])value).Replace("-", "");
+        }
+
+        [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static object ToHashText(object value)
+        {
+            return System.Convert.ToBase64String((byte[])value);
+        }
+
+        /// <summary>
+        /// Clears the buffer in place.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static void ProcessBuffer(byte[] data)
+        {
+            System.Array.Clear(data, 0, data.Length);
+        }
+
+        /// <summary>
+        /// The SHA-256 digest of a byte array, 32 bytes.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static byte[] ComputeHash(object bytes)
+        {
+            using (SHA256 hash = SHA256.Create())
+            {
+                return hash.ComputeHash((byte[])bytes);
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static object CreateReportFile()
+        {
+            byte[] data = new CipherHelper().CollectHardwareReport();
+            return new GraphFile(new StreamReader(new MemoryStream(data)));
+        }
+
+        [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static object GetReportBytes(object report)
+        {
+            MemoryStream stream = new MemoryStream();
+            SaveReport(report, new StreamWriter(stream));
+            return stream.ToArray();
+        }
+
+        [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static object GetFirstIdPart()
+        {
+            return ReadPrimaryDeviceId();
+        }
+
+        [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static object GetFirstKeyPart()
+        {
+            return ReadSecondaryDeviceId();
+        }
+
+        [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static object GetSecondIdPart()
+        {
+            if (!cachedText5Ready)
+            {
+                cachedText5Ready = true;
+                cachedDriveSerial = DiskSerialReader.GetDriveSerial();
+            }
+            return cachedDriveSerial;
+        }
+
+        [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static object GetThirdIdPart()
+        {
+            if (!cachedText7Ready)
+            {
+                cachedText7Ready = true;
+                string[] addresses = NetworkAdapters.GetMacAddresses();
+                cachedMacAddress = addresses.Length > 0 ? addresses[0] : string.Empty;
+            }
+            return cachedMacAddress;
+        }
+
+        [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static object GetFourthIdPart()
+        {
+            if (!cachedText4Ready)
+            {
+                cachedText4Ready = true;
+                cachedHostName = System.Environment.MachineName;
+            }
+            return cachedHostName;
         }
     }
 }

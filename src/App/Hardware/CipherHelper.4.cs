@@ -30,9 +30,9 @@ namespace App.Hardware
             InitializeSources(true);
             if (includeFirst)
             {
-                // Bytes 3 and 11 are taken from each included source's hash. SBytes must return at
+                // Bytes 3 and 11 are taken from each included source's hash. ComputeHash must return at
                 // least 16 bytes, because the fallback branches read index 15.
-                firstBytes = SBytes(CStrByte(GetKeySeed(), ReadFirstSource()));
+                firstBytes = ComputeHash(CStrByte(GetKeySeed(), GetFirstIdPart()));
                 key += firstBytes[3].ToString(StringTable.Strings.Get(1422));
                 key += firstBytes[11].ToString(StringTable.Strings.Get(1422)) + StringTable.Strings.Get(1416);
             }
@@ -44,7 +44,7 @@ namespace App.Hardware
             }
             if (includeSecond)
             {
-                secondBytes = SBytes(CStrByte(GetKeySeed(), ReadSecondSource()));
+                secondBytes = ComputeHash(CStrByte(GetKeySeed(), GetSecondIdPart()));
                 key += secondBytes[3].ToString(StringTable.Strings.Get(1422));
                 key += secondBytes[11].ToString(StringTable.Strings.Get(1422)) + StringTable.Strings.Get(1416);
             }
@@ -52,13 +52,13 @@ namespace App.Hardware
             {
                 // The fallback hashes the key built so far. Its bytes therefore depend on every
                 // earlier slot, not on hardware.
-                keyBytesA = SBytes(CStrByte(GetKeySeed(), key));
+                keyBytesA = ComputeHash(CStrByte(GetKeySeed(), key));
                 key += keyBytesA[15].ToString(StringTable.Strings.Get(1422));
                 key += keyBytesA[7].ToString(StringTable.Strings.Get(1422)) + StringTable.Strings.Get(1416);
             }
             if (includeThird)
             {
-                thirdBytes = SBytes(CStrByte(GetKeySeed(), ReadThirdSource()));
+                thirdBytes = ComputeHash(CStrByte(GetKeySeed(), GetThirdIdPart()));
                 key += thirdBytes[3].ToString(StringTable.Strings.Get(1422));
                 key += thirdBytes[11].ToString(StringTable.Strings.Get(1422)) + StringTable.Strings.Get(1416);
             }
@@ -66,25 +66,25 @@ namespace App.Hardware
             {
                 // Uses indices 2 and 14, not the 15 and 7 of the slot above, so two excluded slots
                 // in a row still add different bytes.
-                keyBytesB = SBytes(CStrByte(GetKeySeed(), key));
+                keyBytesB = ComputeHash(CStrByte(GetKeySeed(), key));
                 key += keyBytesB[2].ToString(StringTable.Strings.Get(1422));
                 key += keyBytesB[14].ToString(StringTable.Strings.Get(1422)) + StringTable.Strings.Get(1416);
             }
             if (includeFourth)
             {
-                fourthBytes = SBytes(CStrByte(GetKeySeed(), ReadFourthSource()));
+                fourthBytes = ComputeHash(CStrByte(GetKeySeed(), GetFourthIdPart()));
                 key += fourthBytes[3].ToString(StringTable.Strings.Get(1422));
                 key += fourthBytes[11].ToString(StringTable.Strings.Get(1422)) + StringTable.Strings.Get(1416);
             }
             else
             {
-                keyBytesC = SBytes(CStrByte(GetKeySeed(), key));
+                keyBytesC = ComputeHash(CStrByte(GetKeySeed(), key));
                 key += keyBytesC[1].ToString(StringTable.Strings.Get(1422));
                 key += keyBytesC[9].ToString(StringTable.Strings.Get(1422)) + StringTable.Strings.Get(1416);
             }
             // The last pair hashes the whole assembled key. Any change to an earlier slot also
             // changes these two bytes.
-            finalBytes = SBytes(CStrByte(GetKeySeed(), key));
+            finalBytes = ComputeHash(CStrByte(GetKeySeed(), key));
             key += finalBytes[1].ToString(StringTable.Strings.Get(1422));
             // No separator follows the final pair, unlike the slots above.
             key += finalBytes[9].ToString(StringTable.Strings.Get(1422));
@@ -212,6 +212,36 @@ namespace App.Hardware
                 }
             }
             return (string)cachedPnpId;
+        }
+
+        /// <summary>
+        /// Reads the four sources once, so each is cached before the key is built.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static void InitializeSources(bool fillCaches)
+        {
+            if (fillCaches)
+            {
+                GetFirstIdPart();
+                GetSecondIdPart();
+                GetThirdIdPart();
+                GetFourthIdPart();
+            }
+        }
+
+        /// <summary>
+        /// The text bytes of seed followed by text.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static object CStrByte(object seed, object text)
+        {
+            return GetTextBytes(GetTextEncoding(), ConcatObjects(seed, text));
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static object GetKeySeed()
+        {
+            return ColorCodec.LoadLookupText();
         }
     }
 }

@@ -60,6 +60,49 @@ namespace App.Hardware {
             return Convert.ToChar(value);
         }
 
+        internal static object ConcatObjects(object first, object second, object third) {
+            return string.Concat(first, second, third);
+        }
+
+        internal static object JoinParts(object parts) {
+            return string.Concat((string[])parts);
+        }
+
+        internal static object Substring(object text, int start, int length) {
+            return ((string)text).Substring(start, length);
+        }
+
+        internal static Color ColorFromRgb(int red, int green, int blue) {
+            return Color.FromArgb(red, green, blue);
+        }
+
+        /// <summary>
+        /// Copies source, from sourceIndex to its end, into target from targetIndex.
+        /// </summary>
+        internal static void CopyArray(object target, object source, int targetIndex, int sourceIndex) {
+            Array.Copy((Array)source, sourceIndex, (Array)target, targetIndex, ((Array)source).Length - sourceIndex);
+        }
+
+        internal static object ToText(object value) {
+            return value.ToString();
+        }
+
+        internal static object Replace(object text, object oldValue, object newValue) {
+            return ((string)text).Replace((string)oldValue, (string)newValue);
+        }
+
+        internal static object ToUpperInvariant(object text) {
+            return ((string)text).ToUpperInvariant();
+        }
+
+        internal static bool Differ(object first, object second) {
+            return !string.Equals(first, second);
+        }
+
+        internal static bool AreEqual(object first, object second) {
+            return string.Equals(first, second);
+        }
+
         internal partial class ColorCodec {
             internal static object defaultValue;
             internal static bool hasCachedPalette;
@@ -73,8 +116,7 @@ namespace App.Hardware {
             private static bool isVerified;
 
             private ColorCodec() {
-                FHU6J13ghEvyInW2geN();
-                dseggg3n53IBBqTAST0(this);
+                App.Startup.Initializer.Prepare();
             }
 
             /// <summary>
@@ -83,7 +125,7 @@ namespace App.Hardware {
             /// long for the round trip to hold.
             /// </summary>
             public static string EncodeColor(Color color) {
-                return (string)a2MaXS3QpPQD3GyrWAB(color.R.ToString(StringTable.Strings.iAGT7PZUW(2058)), color.G.ToString(StringTable.Strings.iAGT7PZUW(2058)), color.B.ToString(StringTable.Strings.iAGT7PZUW(2058)));
+                return (string)ConcatObjects(color.R.ToString(StringTable.Strings.Get(2058)), color.G.ToString(StringTable.Strings.Get(2058)), color.B.ToString(StringTable.Strings.Get(2058)));
             }
 
             /// <summary>
@@ -91,49 +133,49 @@ namespace App.Hardware {
             /// characters in the order EncodeColor writes them.
             /// </summary>
             public static Color DecodeColor(object value) {
-                return U5HaHa3RDLGrfPpPrQd(ooSA0c3kKYTrUywWd0b(wEug553jMG8gqL232TZ(value, 0, 3)), ooSA0c3kKYTrUywWd0b(wEug553jMG8gqL232TZ(value, 3, 3)), ooSA0c3kKYTrUywWd0b(wEug553jMG8gqL232TZ(value, 6, 3)));
+                return ColorFromRgb(ToInt(Substring(value, 0, 3)), ToInt(Substring(value, 3, 3)), ToInt(Substring(value, 6, 3)));
             }
 
             public static void CopyPayload(object source, object target) {
-                lj2rh039LTPZDAreEG8(target, source, 0, 0);
+                CopyArray(target, source, 0, 0);
             }
 
             /// <summary>
             /// Builds the grouped fingerprint from the data selected by the four flags.
             /// </summary>
             internal static string DecodeFullPayload(bool includeFirst, bool includeSecond, bool includeThird, bool includeFourth) {
-                string text = (string)DUxOWN3qw6kkAAoRhxm(includeFirst, includeSecond, includeThird, includeFourth);
-                byte[] firstBytes = (byte[])hbwStC3tSi5oCCoyuWu(text);
+                string text = (string)BuildSystemId(includeFirst, includeSecond, includeThird, includeFourth);
+                byte[] firstBytes = (byte[])ComputeSha256Bytes(text);
                 // Called between the two byte conversions of the same text, so it must stay in
                 // this position.
-                z4h3Sf3D7WEepYNF51Q();
-                byte[] secondBytes = (byte[])NKsZkf3S5181v87KsKR(text);
+                App.Startup.Initializer.Prepare();
+                byte[] secondBytes = (byte[])ComputeSha256AndClear(text);
                 text = "";
                 // The second conversion's bytes go first and the first conversion's bytes follow.
                 // Swapping the loops changes every fingerprint already issued.
                 for (int i = 0; i < secondBytes.Length; i++) {
-                    text = (string)DxIags38Z6oMHSceIQE(text, secondBytes[i].ToString(StringTable.Strings.iAGT7PZUW(1422)));
+                    text = (string)ConcatObjects(text, secondBytes[i].ToString(StringTable.Strings.Get(1422)));
                 }
                 for (int j = 0; j < firstBytes.Length; j++) {
-                    text = (string)DxIags38Z6oMHSceIQE(text, firstBytes[j].ToString(StringTable.Strings.iAGT7PZUW(1422)));
+                    text = (string)ConcatObjects(text, firstBytes[j].ToString(StringTable.Strings.Get(1422)));
                 }
                 // Only the first 20 characters are kept. That is exactly five groups of four, so
                 // the conversions above must together give at least 20 characters.
-                text = (string)wEug553jMG8gqL232TZ(text, 0, 20);
+                text = (string)Substring(text, 0, 20);
                 // Nine slots hold five four-character groups with the separator between them. For
                 // example, 20 characters become four separators plus the groups, 24 characters in
                 // all.
                 string[] parts = new string[9];
-                parts[0] = (string)wEug553jMG8gqL232TZ(text, 0, 4);
-                parts[1] = StringTable.Strings.iAGT7PZUW(1416);
-                parts[2] = (string)wEug553jMG8gqL232TZ(text, 4, 4);
-                parts[3] = StringTable.Strings.iAGT7PZUW(1416);
-                parts[4] = (string)wEug553jMG8gqL232TZ(text, 8, 4);
-                parts[5] = StringTable.Strings.iAGT7PZUW(1416);
-                parts[6] = (string)wEug553jMG8gqL232TZ(text, 12, 4);
-                parts[7] = StringTable.Strings.iAGT7PZUW(1416);
-                parts[8] = (string)wEug553jMG8gqL232TZ(text, 16, 4);
-                return (string)VDbJXr3PbZnPNWcorYP(parts);
+                parts[0] = (string)Substring(text, 0, 4);
+                parts[1] = StringTable.Strings.Get(1416);
+                parts[2] = (string)Substring(text, 4, 4);
+                parts[3] = StringTable.Strings.Get(1416);
+                parts[4] = (string)Substring(text, 8, 4);
+                parts[5] = StringTable.Strings.Get(1416);
+                parts[6] = (string)Substring(text, 12, 4);
+                parts[7] = StringTable.Strings.Get(1416);
+                parts[8] = (string)Substring(text, 16, 4);
+                return (string)JoinParts(parts);
             }
 
             /// <summary>
@@ -141,74 +183,90 @@ namespace App.Hardware {
             /// in step, or codes from one form stop matching the other.
             /// </summary>
             internal static string DecodeAlternatePayload(bool includeFirst, bool includeSecond, bool includeThird, bool includeFourth) {
-                string text = (string)IXNYRP3XMLDRgsT6LIl(includeFirst, includeSecond, includeThird, includeFourth);
-                byte[] firstBytes = (byte[])hbwStC3tSi5oCCoyuWu(text);
-                z4h3Sf3D7WEepYNF51Q();
-                byte[] secondBytes = (byte[])NKsZkf3S5181v87KsKR(text);
+                string text = (string)BuildSystemKey(includeFirst, includeSecond, includeThird, includeFourth);
+                byte[] firstBytes = (byte[])ComputeSha256Bytes(text);
+                App.Startup.Initializer.Prepare();
+                byte[] secondBytes = (byte[])ComputeSha256AndClear(text);
                 text = "";
                 for (int i = 0; i < secondBytes.Length; i++) {
-                    text = (string)DxIags38Z6oMHSceIQE(text, secondBytes[i].ToString(StringTable.Strings.iAGT7PZUW(1422)));
+                    text = (string)ConcatObjects(text, secondBytes[i].ToString(StringTable.Strings.Get(1422)));
                 }
                 for (int j = 0; j < firstBytes.Length; j++) {
-                    text = (string)DxIags38Z6oMHSceIQE(text, firstBytes[j].ToString(StringTable.Strings.iAGT7PZUW(1422)));
+                    text = (string)ConcatObjects(text, firstBytes[j].ToString(StringTable.Strings.Get(1422)));
                 }
-                text = (string)wEug553jMG8gqL232TZ(text, 0, 20);
+                text = (string)Substring(text, 0, 20);
                 string[] parts = new string[9];
-                parts[0] = (string)wEug553jMG8gqL232TZ(text, 0, 4);
-                parts[1] = StringTable.Strings.iAGT7PZUW(1416);
-                parts[2] = (string)wEug553jMG8gqL232TZ(text, 4, 4);
-                parts[3] = StringTable.Strings.iAGT7PZUW(1416);
-                parts[4] = (string)wEug553jMG8gqL232TZ(text, 8, 4);
-                parts[5] = StringTable.Strings.iAGT7PZUW(1416);
-                parts[6] = (string)wEug553jMG8gqL232TZ(text, 12, 4);
-                parts[7] = StringTable.Strings.iAGT7PZUW(1416);
-                parts[8] = (string)wEug553jMG8gqL232TZ(text, 16, 4);
-                return (string)VDbJXr3PbZnPNWcorYP(parts);
+                parts[0] = (string)Substring(text, 0, 4);
+                parts[1] = StringTable.Strings.Get(1416);
+                parts[2] = (string)Substring(text, 4, 4);
+                parts[3] = StringTable.Strings.Get(1416);
+                parts[4] = (string)Substring(text, 8, 4);
+                parts[5] = StringTable.Strings.Get(1416);
+                parts[6] = (string)Substring(text, 12, 4);
+                parts[7] = StringTable.Strings.Get(1416);
+                parts[8] = (string)Substring(text, 16, 4);
+                return (string)JoinParts(parts);
             }
 
             /// <summary>
             /// Same layout again, built on a third source call.
             /// </summary>
             internal static string DecodeSegmentedPayload(bool includeFirst, bool includeSecond, bool includeThird, bool includeFourth) {
-                string text = (string)jPJqa13IlSjLa120V2E(includeFirst, includeSecond, includeThird, includeFourth);
-                byte[] firstBytes = (byte[])hbwStC3tSi5oCCoyuWu(text);
-                z4h3Sf3D7WEepYNF51Q();
-                byte[] secondBytes = (byte[])NKsZkf3S5181v87KsKR(text);
+                string text = (string)AssembleKey(includeFirst, includeSecond, includeThird, includeFourth);
+                byte[] firstBytes = (byte[])ComputeSha256Bytes(text);
+                App.Startup.Initializer.Prepare();
+                byte[] secondBytes = (byte[])ComputeSha256AndClear(text);
                 text = "";
                 for (int i = 0; i < secondBytes.Length; i++) {
-                    text = (string)DxIags38Z6oMHSceIQE(text, secondBytes[i].ToString(StringTable.Strings.iAGT7PZUW(1422)));
+                    text = (string)ConcatObjects(text, secondBytes[i].ToString(StringTable.Strings.Get(1422)));
                 }
                 for (int j = 0; j < firstBytes.Length; j++) {
-                    text = (string)DxIags38Z6oMHSceIQE(text, firstBytes[j].ToString(StringTable.Strings.iAGT7PZUW(1422)));
+                    text = (string)ConcatObjects(text, firstBytes[j].ToString(StringTable.Strings.Get(1422)));
                 }
-                text = (string)wEug553jMG8gqL232TZ(text, 0, 20);
+                text = (string)Substring(text, 0, 20);
                 string[] parts = new string[9];
-                parts[0] = (string)wEug553jMG8gqL232TZ(text, 0, 4);
-                parts[1] = StringTable.Strings.iAGT7PZUW(1416);
-                parts[2] = (string)wEug553jMG8gqL232TZ(text, 4, 4);
-                parts[3] = StringTable.Strings.iAGT7PZUW(1416);
-                parts[4] = (string)wEug553jMG8gqL232TZ(text, 8, 4);
-                parts[5] = StringTable.Strings.iAGT7PZUW(1416);
-                parts[6] = (string)wEug553jMG8gqL232TZ(text, 12, 4);
-                parts[7] = StringTable.Strings.iAGT7PZUW(1416);
-                parts[8] = (string)wEug553jMG8gqL232TZ(text, 16, 4);
-                return (string)VDbJXr3PbZnPNWcorYP(parts);
+                parts[0] = (string)Substring(text, 0, 4);
+                parts[1] = StringTable.Strings.Get(1416);
+                parts[2] = (string)Substring(text, 4, 4);
+                parts[3] = StringTable.Strings.Get(1416);
+                parts[4] = (string)Substring(text, 8, 4);
+                parts[5] = StringTable.Strings.Get(1416);
+                parts[6] = (string)Substring(text, 12, 4);
+                parts[7] = StringTable.Strings.Get(1416);
+                parts[8] = (string)Substring(text, 16, 4);
+                return (string)JoinParts(parts);
             }
 
             internal static string DecodeViaPrimary(bool includeFirst, bool includeSecond, bool includeThird, bool includeFourth) {
-                return (string)vSBg8W3dInYBWCjI64S(includeFirst, includeSecond, includeThird, includeFourth);
+                return (string)BuildSystemId(includeFirst, includeSecond, includeThird, includeFourth);
             }
 
             internal static string DecodeViaSecondary(bool includeFirst, bool includeSecond, bool includeThird, bool includeFourth) {
-                return (string)FweDHo34YZHPkyQhrPH(includeFirst, includeSecond, includeThird, includeFourth);
+                return (string)BuildSystemKey(includeFirst, includeSecond, includeThird, includeFourth);
             }
 
             internal static string DecodeViaTertiary(bool includeFirst, bool includeSecond, bool includeThird, bool includeFourth) {
-                return (string)X69OmI3mggmbts3vveB(includeFirst, includeSecond, includeThird, includeFourth);
+                return (string)AssembleKey(includeFirst, includeSecond, includeThird, includeFourth);
             }
 
             internal static string LoadLookupText() {
-                return StringTable.Strings.iAGT7PZUW(2082);
+                return StringTable.Strings.Get(2082);
+            }
+
+            /// <summary>
+            /// Fills the four tokens once, from the SHA-256 of the hidden lookup text and the
+            /// machine's full fingerprint, in the order ValidatePalette reads them.
+            /// </summary>
+            internal static void LoadTokens() {
+                if (isVerified) {
+                    return;
+                }
+                isVerified = true;
+                string hex = ComputeSha256Hex(ConcatObjects(LoadLookupText(), DecodeFullPayload(true, true, true, true)));
+                leadingToken = Substring(hex, 0, 4);
+                middleToken = Substring(hex, 4, 4);
+                innerToken = Substring(hex, 8, 4);
+                finalToken = Substring(hex, 12, 4);
             }
 
             /// <summary>
@@ -219,28 +277,28 @@ namespace App.Hardware {
                 if (value == null) {
                     return false;
                 }
-                string text = (string)Vlm8Oe3zs856jM3ux9i(Btbcxt3x1fDcqR3pot2(YZusm63sA88iMjg2MxC(value), StringTable.Strings.iAGT7PZUW(1416), ""));
+                string text = (string)ToUpperInvariant(Replace(ToText(value), StringTable.Strings.Get(1416), ""));
                 // The segments span offsets 0 to 15, so anything shorter than 16 characters is
                 // refused before any slicing.
-                if (CxqKyO21AqA4biH0WXb(text) < 16) {
+                if (GetLength(text) < 16) {
                     return false;
                 }
                 // Runs before the comparisons and must stay ahead of them, because they read the
                 // four stored token fields.
-                wcuWr220p0IYKtm038U();
+                LoadTokens();
                 // Segments one and three fail when this comparison returns true, while segments
                 // two and four below fail when the other comparison returns false. Keep each
                 // segment paired with its own comparison and token.
-                if (checkFirst && mf6D8n2OewIvdhBfxMy(wEug553jMG8gqL232TZ(text, 0, 4), leadingToken)) {
+                if (checkFirst && Differ(Substring(text, 0, 4), leadingToken)) {
                     return false;
                 }
-                if (checkSecond && !fciEqX2ilTvjlVO0dJJ(middleToken, wEug553jMG8gqL232TZ(text, 4, 4))) {
+                if (checkSecond && !AreEqual(middleToken, Substring(text, 4, 4))) {
                     return false;
                 }
-                if (checkThird && mf6D8n2OewIvdhBfxMy(wEug553jMG8gqL232TZ(text, 8, 4), innerToken)) {
+                if (checkThird && Differ(Substring(text, 8, 4), innerToken)) {
                     return false;
                 }
-                if (checkFourth && !fciEqX2ilTvjlVO0dJJ(finalToken, wEug553jMG8gqL232TZ(text, 12, 4))) {
+                if (checkFourth && !AreEqual(finalToken, Substring(text, 12, 4))) {
                     return false;
                 }
                 // When no flag is set, any non-null value of 16 or more characters passes.

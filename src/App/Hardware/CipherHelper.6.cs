@@ -23,7 +23,7 @@ namespace App.Hardware
                 // length is a fixed multiple of the hash length.
                 for (int i = 0; i < hash.Length; i++)
                 {
-                    result = result + hash[i].ToString(StringTable.Strings.iAGT7PZUW(1422));
+                    result = result + hash[i].ToString(StringTable.Strings.Get(1422));
                 }
 
                 return result;
@@ -47,8 +47,8 @@ namespace App.Hardware
             {
                 parameters = new Hashtable();
 
-                Regex splitter = new Regex(StringTable.Strings.iAGT7PZUW(3072), RegexOptions.Compiled);
-                Regex remover = new Regex(StringTable.Strings.iAGT7PZUW(3104), RegexOptions.Compiled);
+                Regex splitter = new Regex(StringTable.Strings.Get(3072), RegexOptions.Compiled);
+                Regex remover = new Regex(StringTable.Strings.Get(3104), RegexOptions.Compiled);
 
                 string parameter = null;
                 string[] parts;
@@ -71,7 +71,7 @@ namespace App.Hardware
                                 // Hashtable.Add.
                                 if (!parameters.Contains(parameter))
                                 {
-                                    parts[0] = remover.Replace(parts[0], StringTable.Strings.iAGT7PZUW(3142));
+                                    parts[0] = remover.Replace(parts[0], StringTable.Strings.Get(3142));
                                     parameters.Add(parameter, parts[0]);
                                 }
 
@@ -88,7 +88,7 @@ namespace App.Hardware
                             // string table.
                             if (parameter != null && !parameters.Contains(parameter))
                             {
-                                parameters.Add(parameter, StringTable.Strings.iAGT7PZUW(3150));
+                                parameters.Add(parameter, StringTable.Strings.Get(3150));
                             }
 
                             parameter = parts[1];
@@ -98,7 +98,7 @@ namespace App.Hardware
                         case 3:
                             if (parameter != null && !parameters.Contains(parameter))
                             {
-                                parameters.Add(parameter, StringTable.Strings.iAGT7PZUW(3150));
+                                parameters.Add(parameter, StringTable.Strings.Get(3150));
                             }
 
                             parameter = parts[1];
@@ -107,7 +107,7 @@ namespace App.Hardware
                             // stored, so the earliest occurrence wins.
                             if (!parameters.Contains(parameter))
                             {
-                                parts[2] = remover.Replace(parts[2], StringTable.Strings.iAGT7PZUW(3142));
+                                parts[2] = remover.Replace(parts[2], StringTable.Strings.Get(3142));
                                 parameters.Add(parameter, parts[2]);
                             }
 
@@ -123,7 +123,7 @@ namespace App.Hardware
                 // is present in the table.
                 if (parameter != null && !parameters.Contains(parameter))
                 {
-                    parameters.Add(parameter, StringTable.Strings.iAGT7PZUW(3150));
+                    parameters.Add(parameter, StringTable.Strings.Get(3150));
                 }
             }
 
@@ -151,7 +151,7 @@ namespace App.Hardware
                 sections = new GraphNode();
                 comments = new ArrayList();
 
-                gQIlzunmID(MX29Y08uRM(reader, options));
+                ParseSection(ReadSection(reader, options));
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -160,7 +160,7 @@ namespace App.Hardware
                 sections = new GraphNode();
                 comments = new ArrayList();
 
-                gQIlzunmID(source);
+                ParseSection(source);
             }
 
             /// <summary>
@@ -187,15 +187,15 @@ namespace App.Hardware
                 ReportSection section = null;
 
                 // File comments are written first, ahead of every section.
-                IEnumerator enumerator = (IEnumerator)Gmig4qYAmy5Tkra98mN(comments);
+                IEnumerator enumerator = (IEnumerator)GetListEnumerator(comments);
 
                 try
                 {
-                    while (u0hKxKYEQZTOiTPMykp(enumerator))
+                    while (AdvanceEnumerator(enumerator))
                     {
-                        string comment = (string)vK7YLJYb1JK9EHYL6tG(enumerator);
+                        string comment = (string)CurrentItem(enumerator);
 
-                        PlloiJYFWI9dyRuYBU4(output, comment);
+                        InvokeWriteSection(output, comment);
                     }
                 }
                 finally
@@ -204,36 +204,36 @@ namespace App.Hardware
 
                     if (disposable != null)
                     {
-                        MNFDPeYeULRjcWhLvy3(disposable);
+                        DisposeEnumerator(disposable);
                     }
                 }
 
-                for (int i = 0; i < aAMqWwYLSltMKkBembb(sections); i++)
+                for (int i = 0; i < ReadListCount(sections); i++)
                 {
-                    section = (ReportSection)ckN4v9YcQCj9BG7mjTW(sections, i);
+                    section = (ReportSection)ReadSettingAt(sections, i);
 
-                    wdJWXCYph0Z9tolj8QS(output, AY9WHxYVRF1IRw6pFDc(section), e5hMtwYJaZUOTk462Cn(section));
+                    InvokeWriteSetting(output, ReadSettingName(section), ReadSettingValue(section));
 
-                    for (int j = 0; j < jMJZRvYZmWBSd5mfOas(section); j++)
+                    for (int j = 0; j < ReadSettingCount(section); j++)
                     {
-                        item = (NodeRecord)LW3p3SYlebSWs96y4yn(section, j);
+                        item = (NodeRecord)ReadSettingPart(section, j);
 
                         // Only Key and Empty entries are written; entries in any other state are
                         // left out of the output.
-                        switch (Deop5YYNUwcyYgv7loJ(item))
+                        switch (ReadTokenKind(item))
                         {
                             case WriteState.Key:
-                                Hd5G1rYv5u2sMDv21ih(output, aVxHNjYhWLIo5CDhITo(item), nvxXllYHUsktnYbd55l(item), pdHuNDY5VHga63RslMp(item));
+                                InvokeWriteSettingIn(output, ReadTokenName(item), ReadTokenValue(item), ReadTokenText(item));
                                 break;
 
                             case WriteState.Empty:
-                                PlloiJYFWI9dyRuYBU4(output, pdHuNDY5VHga63RslMp(item));
+                                InvokeWriteSection(output, ReadTokenText(item));
                                 break;
                         }
                     }
                 }
 
-                qmKV8aYuXvxQISYeKAb(output);
+                InvokeFlush(output);
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -245,7 +245,7 @@ namespace App.Hardware
 
                 Save(writer);
 
-                FyYSi7YCCpQ5OvBhF2c(writer);
+                CloseWriter(writer);
             }
         }
     }

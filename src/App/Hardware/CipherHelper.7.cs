@@ -29,7 +29,7 @@ namespace App.Hardware
 				// With no source attached, the column is 0.
 				if (this.section != null)
 				{
-					return ((CipherHelper.GraphSource)this.section).gD19VR8fx9();
+					return ((CipherHelper.GraphSource)this.section).GetColumn();
 				}
 				return 0;
 			}
@@ -40,7 +40,7 @@ namespace App.Hardware
 				if (this.section != null)
 				{
 					// The line comes from the attached source, or 0 when there is none.
-					return ((CipherHelper.GraphSource)this.section).sRY9Q5Efh5();
+					return ((CipherHelper.GraphSource)this.section).GetLineNumber();
 				}
 				return 0;
 			}
@@ -58,7 +58,7 @@ namespace App.Hardware
 					}
 					// The invariant culture keeps the line and column digits the same on every
 					// machine.
-					return string.Format(CultureInfo.InvariantCulture, StringTable.Strings.iAGT7PZUW(3162), new object[]
+					return string.Format(CultureInfo.InvariantCulture, StringTable.Strings.Get(3162), new object[]
 					{
 						base.Message,
 						this.Line(),
@@ -70,7 +70,7 @@ namespace App.Hardware
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			public ConfigException()
 			{
-				this.detailText = StringTable.Strings.iAGT7PZUW(3228);
+				this.detailText = StringTable.Strings.Get(3228);
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
@@ -82,6 +82,16 @@ namespace App.Hardware
 			public ConfigException(string message) : base(message)
 			{
 				this.detailText = message;
+			}
+
+			/// <summary>
+			/// Thrown by a GraphSource on a line it cannot read, so Line and Column tell where.
+			/// </summary>
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			public ConfigException(string message, CipherHelper.GraphSource source) : base(message)
+			{
+				this.detailText = message;
+				this.section = source;
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
@@ -99,8 +109,8 @@ namespace App.Hardware
 				{
 					return;
 				}
-				info.AddValue(StringTable.Strings.iAGT7PZUW(3274), ((CipherHelper.GraphSource)this.section).sRY9Q5Efh5());
-				info.AddValue(StringTable.Strings.iAGT7PZUW(3298), ((CipherHelper.GraphSource)this.section).gD19VR8fx9());
+				info.AddValue(StringTable.Strings.Get(3274), ((CipherHelper.GraphSource)this.section).GetLineNumber());
+				info.AddValue(StringTable.Strings.Get(3298), ((CipherHelper.GraphSource)this.section).GetColumn());
 			}
 		}
 
@@ -127,6 +137,48 @@ namespace App.Hardware
 					this.kind = value;
 				}
 			}
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			public NodeRecord(string name, string value, CipherHelper.WriteState kind, string note)
+			{
+				this.name = name;
+				this.data = value;
+				this.kind = kind;
+				this.text = note;
+			}
+
+			public string Name
+			{
+				[MethodImpl(MethodImplOptions.NoInlining)]
+				get
+				{
+					return (string)this.name;
+				}
+			}
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			public string GetValue()
+			{
+				return (string)this.data;
+			}
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			public string GetNote()
+			{
+				return (string)this.text;
+			}
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			public void SetValue(string value)
+			{
+				this.data = value;
+			}
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			public void SetNote(string note)
+			{
+				this.text = note;
+			}
 		}
 
 		internal sealed partial class GraphFile
@@ -139,7 +191,7 @@ namespace App.Hardware
 				CipherHelper.WriteState state;
 				// Reading is switched off before the first step is pulled.
 				GraphFile.SetSectionReading(source, false);
-				// Text lines read before the first header go to this.sections. Once any header has
+				// Text lines read before the first header go to this.comments. Once any header has
 				// been seen, they are appended to the current section instead, and this flag never
 				// returns to false.
 				inSection = false;
@@ -154,15 +206,15 @@ namespace App.Hardware
 						// A header whose name FindSetting already resolves is first passed to
 						// Remove2. The new section is added whether or not that happens, so a
 						// repeated name never skips the add.
-						if (GraphFile.FindSetting(this.settingList, GraphFile.ReadSectionName(source)) != null)
+						if (GraphFile.FindSetting(this.sections, GraphFile.ReadSectionName(source)) != null)
 						{
-							GraphFile.RegisterSetting(this.settingList, GraphFile.ReadSectionName(source));
+							GraphFile.RegisterSetting(this.sections, GraphFile.ReadSectionName(source));
 						}
 						// The name is read from the source again rather than kept from the check
 						// above. All three reads happen within the same step, before the next
 						// ReadSectionStep.
 						section = new CipherHelper.ReportSection((string)GraphFile.ReadSectionName(source), (string)GraphFile.ReadSectionText(source));
-						GraphFile.AddSetting(this.settingList, section);
+						GraphFile.AddSetting(this.sections, section);
 						break;
 					case CipherHelper.WriteState.Entry:
 						GraphFile.UpdateSetting(section, GraphFile.ReadSectionName(source), GraphFile.ReadSectionBody(source), GraphFile.ReadSectionText(source));
@@ -174,7 +226,7 @@ namespace App.Hardware
 						}
 						else
 						{
-							GraphFile.AddSection(this.sections, GraphFile.ReadSectionText(source));
+							GraphFile.AddSection(this.comments, GraphFile.ReadSectionText(source));
 						}
 						break;
 					}
@@ -225,7 +277,7 @@ namespace App.Hardware
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static void InvokeWriteSection(object writer, object name)
 			{
-				((CipherHelper.GraphWriter)writer).aGbWNegoD0((string)name);
+				((CipherHelper.GraphWriter)writer).WriteComment((string)name);
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
@@ -243,7 +295,7 @@ namespace App.Hardware
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static object ReadSettingAt(object node, int index)
 			{
-				return ((CipherHelper.GraphNode)node).aA3WCoNrbJ(index);
+				return ((CipherHelper.GraphNode)node)[index];
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
@@ -255,7 +307,7 @@ namespace App.Hardware
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static object ReadSettingValue(object section)
 			{
-				return ((CipherHelper.ReportSection)section).lo0WaNAaXp();
+				return ((CipherHelper.ReportSection)section).GetComment();
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
@@ -267,7 +319,7 @@ namespace App.Hardware
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static object ReadSettingPart(object section, int index)
 			{
-				return ((CipherHelper.ReportSection)section).w5AWZ1ragB(index);
+				return ((CipherHelper.ReportSection)section).GetRow(index);
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
@@ -285,13 +337,13 @@ namespace App.Hardware
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static object ReadTokenText(object record)
 			{
-				return ((CipherHelper.NodeRecord)record).KuD9RlcPM8();
+				return ((CipherHelper.NodeRecord)record).GetNote();
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static object ReadTokenValue(object record)
 			{
-				return ((CipherHelper.NodeRecord)record).Q5q9ngAdYl();
+				return ((CipherHelper.NodeRecord)record).GetValue();
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
@@ -303,7 +355,7 @@ namespace App.Hardware
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static int ReadSettingCount(object section)
 			{
-				return ((CipherHelper.ReportSection)section).N7cWsTE0xU();
+				return ((CipherHelper.ReportSection)section).GetRowCount();
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
@@ -327,19 +379,19 @@ namespace App.Hardware
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static void SetSectionReading(object source, bool value)
 			{
-				((CipherHelper.GraphSource)source).lSkWYW3V9P(value);
+				((CipherHelper.GraphSource)source).SetSkipComments(value);
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static CipherHelper.WriteState ReadSectionStep(object source)
 			{
-				return ((CipherHelper.GraphSource)source).ebe9ytsmvu();
+				return ((CipherHelper.GraphSource)source).GetLineKind();
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static object ReadSectionText(object source)
 			{
-				return ((CipherHelper.GraphSource)source).dyB9E9bhWT();
+				return ((CipherHelper.GraphSource)source).GetComment();
 			}
 
 			/// <summary>
@@ -366,7 +418,7 @@ namespace App.Hardware
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static object FindSetting(object node, object name)
 			{
-				return ((CipherHelper.GraphNode)node).gC4WcRucik((string)name);
+				return ((CipherHelper.GraphNode)node)[(string)name];
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
@@ -384,7 +436,7 @@ namespace App.Hardware
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static object ReadSectionBody(object source)
 			{
-				return ((CipherHelper.GraphSource)source).dew96dpItT();
+				return ((CipherHelper.GraphSource)source).GetValue();
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
@@ -396,31 +448,232 @@ namespace App.Hardware
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static bool HasMoreLines(object source)
 			{
-				return ((CipherHelper.GraphSource)source).Uhp9HATEZJ();
+				return ((CipherHelper.GraphSource)source).ReadLine();
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static void ResetSection(object source)
 			{
-				((CipherHelper.GraphSource)source).UUK9moCxEB();
+				((CipherHelper.GraphSource)source).Close();
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static void SetSectionActive(object source, bool value)
 			{
-				((CipherHelper.GraphSource)source).YaCWeMAchX(value);
+				((CipherHelper.GraphSource)source).SetValueComments(value);
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static void SplitByColon(object source, object separators)
 			{
-				((CipherHelper.GraphSource)source).WxR9IjFlbR((char[])separators);
+				((CipherHelper.GraphSource)source).SetSeparators((char[])separators);
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static void SetSectionEnded(object source, bool value)
 			{
-				((CipherHelper.GraphSource)source).eitWlhZy99(value);
+				((CipherHelper.GraphSource)source).SetLineContinuation(value);
+			}
+		}
+
+		internal enum ReadOptions
+		{
+			Standard,
+			SectionsOnly,
+			ColonSeparated
+		}
+
+		/// <summary>
+		/// Section, Entry and Text are the kinds of line a GraphSource reads; Key, Empty and Comment
+		/// are the kinds of a section's rows.
+		/// </summary>
+		internal enum WriteState
+		{
+			Section,
+			Entry,
+			Text,
+			Key,
+			Empty,
+			Comment
+		}
+
+		/// <summary>
+		/// Reads a report file one line at a time for GraphFile: a "[name]" header, a key/value
+		/// entry, or text (a ';' comment or a blank line). Headers and entries may end in a ';'
+		/// comment.
+		/// </summary>
+		internal sealed class GraphSource
+		{
+			private TextReader reader;
+			private int lineNumber;
+			private int column;
+			private CipherHelper.WriteState kind;
+			private string name;
+			private string value;
+			private string comment;
+			private bool skipComments;
+			private bool valueComments = true;
+			private char[] separators = new char[] { '=' };
+			private bool lineContinuation;
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			public GraphSource(TextReader reader)
+			{
+				this.reader = reader;
+			}
+
+			public string Name
+			{
+				[MethodImpl(MethodImplOptions.NoInlining)]
+				get
+				{
+					return this.name;
+				}
+			}
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			public int GetLineNumber()
+			{
+				return this.lineNumber;
+			}
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			public int GetColumn()
+			{
+				return this.column;
+			}
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			public CipherHelper.WriteState GetLineKind()
+			{
+				return this.kind;
+			}
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			public string GetValue()
+			{
+				return this.value;
+			}
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			public string GetComment()
+			{
+				return this.comment;
+			}
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			public void SetSkipComments(bool value)
+			{
+				this.skipComments = value;
+			}
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			public void SetValueComments(bool value)
+			{
+				this.valueComments = value;
+			}
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			public void SetSeparators(char[] value)
+			{
+				this.separators = value;
+			}
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			public void SetLineContinuation(bool value)
+			{
+				this.lineContinuation = value;
+			}
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			public void Close()
+			{
+				this.reader.Close();
+			}
+
+			/// <summary>
+			/// Reads the next line; false at the end of the text. A line that is neither text, a
+			/// header nor an entry throws ConfigException.
+			/// </summary>
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			public bool ReadLine()
+			{
+				string line;
+				do
+				{
+					line = this.reader.ReadLine();
+					if (line == null)
+					{
+						return false;
+					}
+					this.lineNumber++;
+					while (this.lineContinuation && line.EndsWith("\\"))
+					{
+						string next = this.reader.ReadLine();
+						if (next == null)
+						{
+							break;
+						}
+						this.lineNumber++;
+						line = line.Substring(0, line.Length - 1) + next;
+					}
+					line = line.Trim();
+				}
+				while (this.skipComments && (line.Length == 0 || line[0] == ';'));
+				this.name = null;
+				this.value = null;
+				this.comment = null;
+				this.column = 0;
+				if (line.Length == 0 || line[0] == ';')
+				{
+					this.kind = CipherHelper.WriteState.Text;
+					if (line.Length > 0)
+					{
+						this.comment = line.Substring(1).Trim();
+					}
+					return true;
+				}
+				string rest;
+				if (line[0] == '[')
+				{
+					int end = line.IndexOf(']');
+					if (end < 0)
+					{
+						throw this.Fail(line.Length + 1, "A section header lacks its closing ']'.");
+					}
+					this.kind = CipherHelper.WriteState.Section;
+					this.name = line.Substring(1, end - 1).Trim();
+					rest = line.Substring(end + 1).Trim();
+					if (rest.Length > 0 && rest[0] != ';')
+					{
+						throw this.Fail(end + 2, "Only a comment may follow a section header.");
+					}
+				}
+				else
+				{
+					int at = line.IndexOfAny(this.separators);
+					if (at <= 0)
+					{
+						throw this.Fail(line.Length + 1, "An entry lacks its key or separator.");
+					}
+					this.kind = CipherHelper.WriteState.Entry;
+					this.name = line.Substring(0, at).Trim();
+					rest = line.Substring(at + 1);
+					int note = this.valueComments ? rest.IndexOf(';') : -1;
+					this.value = (note < 0 ? rest : rest.Substring(0, note)).Trim();
+					rest = note < 0 ? "" : rest.Substring(note);
+				}
+				if (rest.Length > 0)
+				{
+					this.comment = rest.Substring(1).Trim();
+				}
+				return true;
+			}
+
+			private CipherHelper.ConfigException Fail(int column, string message)
+			{
+				this.column = column;
+				return new CipherHelper.ConfigException(message, this);
 			}
 		}
 	}

@@ -1,14 +1,13 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Text;
 using System.Net.Sockets;
 using System.Windows.Forms;
 using System.IO;
 using System.Management;
 using System.Security.Cryptography;
-using DevExpress.XtraSplashScreen;
-using DevExpress.XtraEditors;
 using SmartCore;
 namespace App.Hardware
 {
@@ -16,6 +15,49 @@ namespace App.Hardware
 	{
 		internal sealed partial class ReportSection
 		{
+			private string name;
+
+			private object rows = new DualStoreDictionary();
+
+			private string title;
+
+			private int rowIndex;
+
+			public ReportSection(string name) : this(name, null)
+			{
+			}
+
+			public ReportSection(string name, string comment)
+			{
+				this.name = name;
+				title = comment;
+			}
+
+			public string Name
+			{
+				get { return name; }
+			}
+
+			public bool Contains(string key)
+			{
+				return ((DualStoreDictionary)rows).Contains(key);
+			}
+
+			public string GetComment()
+			{
+				return title;
+			}
+
+			public int GetRowCount()
+			{
+				return GetCount(rows);
+			}
+
+			public object GetRow(int index)
+			{
+				return GetAt(rows, index);
+			}
+
 			public void SetCell(string key, string value, string note)
 			{
 				NodeRecord record = null;
@@ -105,7 +147,7 @@ namespace App.Hardware
 
 			internal static WriteState GetKind(object record)
 			{
-				return ((NodeRecord)record).Kind();
+				return ((NodeRecord)record).Kind;
 			}
 
 			internal static object GetName(object record)
@@ -413,6 +455,127 @@ namespace App.Hardware
 				state = WriteState2.Section;
 				// The same name wrapping as WriteField is used, followed by the formatted note.
 				WriteLine(StringTable.Strings.Get(3718) + name + StringTable.Strings.Get(3724) + FormatAttribute(note));
+			}
+
+			public void Dispose()
+			{
+				Close2();
+			}
+
+			public void ThrowIfClosed()
+			{
+				if (state == WriteState2.Closed)
+				{
+					throw new ObjectDisposedException(GetType().Name);
+				}
+			}
+
+			public void WriteLine(string text)
+			{
+				writer.Write(buffer.ToString() + text + newLine);
+			}
+
+			/// <summary>
+			/// Empty for a null note, else the separator followed by the note.
+			/// </summary>
+			public string FormatAttribute(string note)
+			{
+				return note == null ? "" : separator + note;
+			}
+
+			/// <summary>
+			/// A null text gives a blank line, any other text a comment line.
+			/// </summary>
+			public void WriteComment(string text)
+			{
+				ThrowIfClosed();
+				WriteLine(FormatAttribute(text));
+			}
+
+			public void WriteFieldWithAttribute(string key, string value, string note)
+			{
+				ThrowIfClosed();
+				if (quoteValues)
+				{
+					value = "\"" + value + "\"";
+				}
+				WriteLine(key + keyValueSeparator + value + FormatAttribute(note));
+			}
+		}
+
+		internal enum WriteState2
+		{
+			Start,
+			Section,
+			Closed
+		}
+
+		/// <summary>
+		/// Key/value pairs kept in the order they were added, reached by key and by position.
+		/// </summary>
+		internal class DualStoreDictionary : ICollection
+		{
+			private OrderedDictionary entries = new OrderedDictionary();
+
+			/// <summary>
+			/// Null when the key is absent.
+			/// </summary>
+			public object this[object key]
+			{
+				get { return entries[key]; }
+			}
+
+			public int Count
+			{
+				get { return entries.Count; }
+			}
+
+			public object SyncRoot
+			{
+				get { return ((ICollection)entries).SyncRoot; }
+			}
+
+			public bool IsSynchronized
+			{
+				get { return false; }
+			}
+
+			public void Add(object key, object value)
+			{
+				entries.Add(key, value);
+			}
+
+			public void Remove(object key)
+			{
+				entries.Remove(key);
+			}
+
+			public bool Contains(object key)
+			{
+				return entries.Contains(key);
+			}
+
+			public object GetByIndex(int index)
+			{
+				return entries[index];
+			}
+
+			/// <summary>
+			/// Copies the values, in order.
+			/// </summary>
+			public void CopyTo(Array array, int index)
+			{
+				entries.Values.CopyTo(array, index);
+			}
+
+			public IEnumerator GetEntryEnumerator()
+			{
+				return entries.Values.GetEnumerator();
+			}
+
+			IEnumerator IEnumerable.GetEnumerator()
+			{
+				return GetEntryEnumerator();
 			}
 		}
 	}

@@ -21,7 +21,7 @@ namespace App.Hardware
             String text = StringTable.Strings.Get(862);
             while (GetLength(text) == 12)
             {
-                    text = (String)CombineStrings(text, StringTable.Strings.Get(914));
+                    text = (String)ConcatObjects(text, StringTable.Strings.Get(914));
                 return;
             }
         }
@@ -52,7 +52,7 @@ namespace App.Hardware
             {
                 using (System.IO.MemoryStream memoryStream = new System.IO.MemoryStream())
                 {
-                    byte[] contentBytes = (byte[])GetBytes(GetEncoding(), content);
+                    byte[] contentBytes = (byte[])GetTextBytes(GetTextEncoding(), content);
                     memoryStream.Write(contentBytes, 0, contentBytes.Length);
                     byte[] encBytes = EncryptStream(memoryStream, true);
                     CreateDirectory(GetDirectoryName(outputPath));
@@ -78,7 +78,7 @@ namespace App.Hardware
                         memoryStream.Write(buffer, 0, buffer.Length);
                         byte[] plainBytes = DecryptStreamWithSettings(memoryStream, true);
                         fileStream.Close();
-                        return (string)GetString(GetEncoding(), plainBytes, 0, plainBytes.Length);
+                        return (string)GetString(GetTextEncoding(), plainBytes, 0, plainBytes.Length);
                     }
                 }
             }
@@ -321,5 +321,89 @@ namespace App.Hardware
             static bool cachedText13Ready = false;
             static object cachedText14;
             static bool cachedText14Ready = false;
+
+        internal static int GetLength(object text)
+        {
+            return ((string)text).Length;
+        }
+
+        internal static byte ToByte(char value)
+        {
+            return (byte)value;
+        }
+
+        internal static char GetChar(object text, int index)
+        {
+            return ((string)text)[index];
+        }
+
+        /// <summary>
+        /// AES (Rijndael with 128-bit blocks): the 32-character keys give 256-bit keys and the
+        /// 16-character IVs one block.
+        /// </summary>
+        internal static object CreateAlgorithm()
+        {
+            return new RijndaelManaged();
+        }
+
+        internal static void SetMode(object algorithm, CipherMode mode)
+        {
+            ((SymmetricAlgorithm)algorithm).Mode = mode;
+        }
+
+        internal static object CreateEncryptor(object algorithm, byte[] key, byte[] iv)
+        {
+            return ((SymmetricAlgorithm)algorithm).CreateEncryptor(key, iv);
+        }
+
+        internal static object CreateDecryptor(object algorithm, byte[] key, byte[] iv)
+        {
+            return ((SymmetricAlgorithm)algorithm).CreateDecryptor(key, iv);
+        }
+
+        internal static object ToArray(object stream)
+        {
+            return ((MemoryStream)stream).ToArray();
+        }
+
+        internal static void FlushFinalBlock(object stream)
+        {
+            ((CryptoStream)stream).FlushFinalBlock();
+        }
+
+        internal static object BuildMessage(object first, object second, object third, object fourth)
+        {
+            return string.Concat(first, second, third, fourth);
+        }
+
+        internal static void LogMessage(object message)
+        {
+            System.Diagnostics.Trace.WriteLine(message);
+        }
+
+        internal static object GetTextEncoding()
+        {
+            return System.Text.Encoding.UTF8;
+        }
+
+        internal static object GetTextBytes(object encoding, object text)
+        {
+            return ((System.Text.Encoding)encoding).GetBytes((string)text);
+        }
+
+        internal static object GetString(object encoding, byte[] bytes, int index, int count)
+        {
+            return ((System.Text.Encoding)encoding).GetString(bytes, index, count);
+        }
+
+        internal static void CreateDirectory(object path)
+        {
+            Directory.CreateDirectory((string)path);
+        }
+
+        internal static object GetDirectoryName(object path)
+        {
+            return Path.GetDirectoryName((string)path);
+        }
     }
 }

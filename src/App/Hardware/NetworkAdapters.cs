@@ -11,6 +11,9 @@ namespace App.Hardware
     {
         internal partial class NetworkAdapters
         {
+            [DllImport("iphlpapi.dll", EntryPoint = "GetAdaptersInfo")]
+            private static extern int GetAdaptersInfo(IntPtr adapterInfo, ref long bufferLength);
+
             [MethodImpl(MethodImplOptions.NoInlining)]
             internal static string[] GetMacAddresses()
             {
@@ -37,18 +40,18 @@ namespace App.Hardware
                         {
                             address = string.Empty;
                             info = (AdapterInfoBlock)Marshal.PtrToStructure(current, typeof(AdapterInfoBlock));
-                            // Only the first mGkGUhTpyG bytes of the address array are used, so
+                            // Only the first AddressLength bytes of the address array are used, so
                             // adapters with shorter addresses give shorter strings. Each byte is
                             // formatted on its own and the results are joined without separators.
-                            for (int index = 0; index < (long)info.mGkGUhTpyG; index++)
+                            for (int index = 0; index < (long)info.AddressLength; index++)
                             {
-                                address += info.RPAGI5Lr6H[index].ToString(StringTable.Strings.iAGT7PZUW(1422));
+                                address += info.Address[index].ToString(StringTable.Strings.Get(1422));
                             }
                             addresses.Add(address);
                             // The adapters form a linked list inside the one buffer. A zero next
                             // pointer ends the walk, so at least one entry is always read when the
                             // call succeeds.
-                            current = info.PyNGMPsj4I;
+                            current = info.Next;
                         }
                         while (current != IntPtr.Zero);
                         // The success and failure paths each free the buffer once. The two checks
@@ -67,6 +70,89 @@ namespace App.Hardware
                 // an error.
                 return addresses.ToArray();
             }
+        }
+
+        /// <summary>
+        /// One adapter of the list GetAdaptersInfo fills, laid out as Windows' IP_ADAPTER_INFO.
+        /// </summary>
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
+        internal struct AdapterInfoBlock
+        {
+            public IntPtr Next;
+            public int ComboIndex;
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
+            public string AdapterName;
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 132)]
+            public string Description;
+            public uint AddressLength;
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 8)]
+            public byte[] Address;
+            public int Index;
+            public uint Type;
+            public uint DhcpEnabled;
+            public IntPtr CurrentIpAddress;
+            public AddressText IpAddressList;
+            public AddressText GatewayList;
+            public AddressText DhcpServer;
+            public bool HaveWins;
+            public AddressText PrimaryWinsServer;
+            public AddressText SecondaryWinsServer;
+            public long LeaseObtained;
+            public long LeaseExpires;
+        }
+
+        /// <summary>
+        /// Windows' IP_ADDR_STRING: one entry of an address list.
+        /// </summary>
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
+        internal struct AddressText
+        {
+            public IntPtr Next;
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 16)]
+            public string IpAddress;
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 16)]
+            public string IpMask;
+            public int Context;
+        }
+
+        internal enum QueryScope
+        {
+            StorageDeviceProperty = 0
+        }
+
+        internal enum QueryType
+        {
+            PropertyStandardQuery = 0
+        }
+
+        /// <summary>
+        /// Windows' STORAGE_PROPERTY_QUERY.
+        /// </summary>
+        [StructLayout(LayoutKind.Sequential)]
+        internal struct DeviceQueryRequest
+        {
+            public QueryScope PropertyId;
+            public QueryType Query;
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 1)]
+            public byte[] AdditionalParameters;
+        }
+
+        /// <summary>
+        /// The head of Windows' STORAGE_DEVICE_DESCRIPTOR; the offsets count from its start.
+        /// </summary>
+        [StructLayout(LayoutKind.Sequential)]
+        internal struct StringOffsetHeader
+        {
+            public uint Version;
+            public uint Size;
+            public byte DeviceType;
+            public byte DeviceTypeModifier;
+            public byte RemovableMedia;
+            public byte CommandQueueing;
+            public uint VendorIdOffset;
+            public uint ProductIdOffset;
+            public uint ProductRevisionOffset;
+            public uint SerialNumberOffset;
         }
 
         internal class DiskSerialReader
@@ -108,7 +194,7 @@ namespace App.Hardware
                     // non-empty serial wins.
                     for (int drive = 0; drive < 16; drive++)
                     {
-                        string path = string.Concat(StringTable.Strings.iAGT7PZUW(2802), drive.ToString());
+                        string path = string.Concat(StringTable.Strings.Get(2802), drive.ToString());
                         IntPtr handle;
                         if (Environment.OSVersion.Platform == PlatformID.Win32NT)
                         {
@@ -119,15 +205,15 @@ namespace App.Hardware
                         }
                         else
                         {
-                            handle = CreateFile(StringTable.Strings.iAGT7PZUW(2840), 0U, 0, IntPtr.Zero, 1, 0, IntPtr.Zero);
+                            handle = CreateFile(StringTable.Strings.Get(2840), 0U, 0, IntPtr.Zero, 1, 0, IntPtr.Zero);
                         }
                         // A handle of -1 means the drive could not be opened, and the loop moves
                         // on to the next number.
                         if (handle != new IntPtr(-1))
                         {
                             DeviceQueryRequest request = default(DeviceQueryRequest);
-                            request.q55lGqfW23 = QueryScope.StorageDeviceProperty;
-                            request.B3lllwtcrV = QueryType.PropertyStandardQuery;
+                            request.PropertyId = QueryScope.StorageDeviceProperty;
+                            request.Query = QueryType.PropertyStandardQuery;
                             uint requestSize = (uint)Marshal.SizeOf(typeof(DeviceQueryRequest));
                             IntPtr inBuffer = Marshal.AllocHGlobal((int)requestSize);
                             Marshal.StructureToPtr(request, inBuffer, true);
@@ -142,9 +228,9 @@ namespace App.Hardware
                                 string serial = string.Empty;
                                 // The serial is stored at an offset counted from the start of the
                                 // reply buffer. An offset of 0 means the device reports no serial.
-                                if (header.uxZlYMBb7O != 0U)
+                                if (header.SerialNumberOffset != 0U)
                                 {
-                                    serial = Marshal.PtrToStringAnsi(new IntPtr(baseAddress + header.uxZlYMBb7O));
+                                    serial = Marshal.PtrToStringAnsi(new IntPtr(baseAddress + header.SerialNumberOffset));
                                 }
                                 // Both buffers and the handle are released before returning. An
                                 // empty serial falls through to the next drive.
@@ -166,7 +252,7 @@ namespace App.Hardware
                 {
                 }
                 // Fixed fallback when no drive yields a serial or an exception occurs.
-                return StringTable.Strings.iAGT7PZUW(2868);
+                return StringTable.Strings.Get(2868);
             }
         }
 
@@ -179,6 +265,74 @@ namespace App.Hardware
             private object keyTag;
 
             private bool isLoaded;
+
+            /// <summary>
+            /// The key bytes: 32 random bytes until a key file is loaded.
+            /// </summary>
+            internal byte[] Key
+            {
+                get { return (byte[])keyBytes; }
+                set { keyBytes = value; }
+            }
+
+            internal RSACryptoServiceProvider Verifier
+            {
+                get { return ((KeyHolder)keyStore).Rsa; }
+            }
+
+            /// <summary>
+            /// Starts the loader with a fresh random key.
+            /// </summary>
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            private void InitializeEntropy()
+            {
+                keyBytes = new byte[32];
+                FillRandomBytes(new RNGCryptoServiceProvider(), keyBytes);
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static void FillRandomBytes(object random, object bytes)
+            {
+                ((RandomNumberGenerator)random).GetBytes((byte[])bytes);
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static void LoadXmlKey(object rsa, object xml)
+            {
+                ((RSA)rsa).FromXmlString((string)xml);
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static object ExportXmlKey(object rsa, bool includePrivate)
+            {
+                return ((RSA)rsa).ToXmlString(includePrivate);
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static long GetStreamLength(object stream)
+            {
+                return ((Stream)stream).Length;
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static object GetReaderStream(object reader)
+            {
+                return ((BinaryReader)reader).BaseStream;
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal static object ReadBinaryBytes(object reader, int count)
+            {
+                return ((BinaryReader)reader).ReadBytes(count);
+            }
+
+            /// <summary>
+            /// Holds the RSA key a key file's tag is loaded into.
+            /// </summary>
+            internal sealed class KeyHolder
+            {
+                internal readonly RSACryptoServiceProvider Rsa = new RSACryptoServiceProvider();
+            }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             public KeyFileLoader()
@@ -239,7 +393,7 @@ namespace App.Hardware
                             LoadXmlKey(Verifier, keyTag);
                             // If the tag's length differs from the key exported from Verifier, the
                             // tag is replaced by the full export. This only compares lengths.
-                            if (GetTextLength(keyTag) != GetTextLength(ExportXmlKey(Verifier, false)))
+                            if (GetLength(keyTag) != GetLength(ExportXmlKey(Verifier, false)))
                             {
                                 keyTag = ExportXmlKey(Verifier, true);
                             }
