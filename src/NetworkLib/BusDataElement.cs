@@ -32,7 +32,6 @@ namespace NetworkLib
         /// Follows StartBit and Length: StartBit for Intel, the signal's most significant bit for
         /// BigEndian.
         /// </summary>
-        [Browsable(false)]
         public int Offset
         {
             get
