@@ -120,7 +120,10 @@ public class MessageLayoutGrid : UserControl
                         // Colour follows list order, not the section, so removing or reordering a
                         // section shifts the colours of all later ones; with 16 colours the 17th
                         // section reuses the first.
-                        e.Graphics.FillRectangle(new SolidBrush(colors[colorIndex % colors.Count]), column * width, row * height, width, height);
+                        using (SolidBrush brush = new SolidBrush(colors[colorIndex % colors.Count]))
+                        {
+                            e.Graphics.FillRectangle(brush, column * width, row * height, width, height);
+                        }
                     }
 
                     start++;
@@ -166,8 +169,9 @@ public class MessageLayoutGrid : UserControl
             int width = Width / 8;
             int height = Height / 8;
 
-            selectedRow = e.Y / height;
-            selectedColumn = e.X / width;
+            // A press in the strip left over at the right or bottom counts as the last cell.
+            selectedRow = Math.Min(e.Y / height, 7);
+            selectedColumn = Math.Min(e.X / width, 7);
 
             // Every press clears the selection first, so a press on an empty cell leaves nothing
             // selected and MouseUp may add a section.
@@ -217,15 +221,15 @@ public class MessageLayoutGrid : UserControl
                 int width = Width / 8;
                 int height = Height / 8;
 
-                int nRow = e.Y / height;
-                int nColumn = e.X / width;
+                // A release past the edge counts as the nearest cell.
+                int nRow = Math.Max(0, Math.Min(e.Y / height, 7));
+                int nColumn = Math.Max(0, Math.Min(e.X / width, 7));
 
                 Section section = new Section();
-                section.Start = selectedRow * 8 + selectedColumn;
-                // For a left-to-right drag this counts both end cells: from cell 3 to cell 6, (6 -
-                // 3 + 1) = 4. The +1 is added before Math.Abs, so a right-to-left drag from 6 to 3
-                // gives |3 - 6 + 1| = 2, and Start is still the press cell.
-                section.Length = Math.Abs((nRow * 8 + nColumn) - (selectedRow * 8 + selectedColumn) + 1);
+                section.Start = Math.Min(nRow * 8 + nColumn, selectedRow * 8 + selectedColumn);
+                // Both end cells count, in either direction: from cell 3 to cell 6, or from 6 back
+                // to 3, |6 - 3| + 1 = 4, and Start is the earlier cell.
+                section.Length = Math.Abs((nRow * 8 + nColumn) - (selectedRow * 8 + selectedColumn)) + 1;
                 sections.Add(section);
                 selectedSection = section;
             }
@@ -243,10 +247,10 @@ public class MessageLayoutGrid : UserControl
             int width = Width / 8;
             int height = Height / 8;
 
-            int nRow = e.Y / height;
-            int nColumn = e.X / width;
+            int nRow = Math.Max(0, Math.Min(e.Y / height, 7));
+            int nColumn = Math.Max(0, Math.Min(e.X / width, 7));
 
-            int pos = (nRow * 8) + nColumn;
+            int pos = Math.Min((nRow * 8) + nColumn, 64 - selectedSection.Length);
 
             bool moved = pos != selectedSection.Start;
 
@@ -255,8 +259,9 @@ public class MessageLayoutGrid : UserControl
                 return;
             }
 
-            // Only Start changes, so Length is kept while moving; nothing keeps Start + Length
-            // within the 64 cells or stops overlap with other sections.
+            // Only Start changes, so Length is kept while moving. A point past the edge counts as
+            // the nearest cell, and Start stops where the section's last cell is the grid's last,
+            // so Start + Length stays within the 64 cells; nothing stops overlap with other sections.
             selectedSection.Start = pos;
 
             Refresh();

@@ -12,19 +12,21 @@ namespace NetworkLib
         }
         public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
         {
-            MessageGrid meg = new MessageGrid();
-            BusDataElement element = context.Instance as BusDataElement;
-            // The grid opens with default values, not the signal's current start bit or length, so
-            // confirming always overwrites both.
-            bool res = meg.ShowDialog() == DialogResult.OK;
-            if (res)
+            using (MessageGrid meg = new MessageGrid())
             {
-                element.Length = meg.Length;
-                element.StartBit = meg.StartBit;
-                return meg.StartBit;
+                BusDataElement element = context.Instance as BusDataElement;
+                // The grid opens with default values, not the signal's current start bit or length, so
+                // confirming always overwrites both.
+                bool res = meg.ShowDialog() == DialogResult.OK;
+                if (res)
+                {
+                    element.Length = meg.Length;
+                    element.StartBit = meg.StartBit;
+                    return meg.StartBit;
+                }
+                // On cancel the stored start bit is returned, so the property keeps its current value.
+                return element.StartBit;
             }
-            // On cancel the stored start bit is returned, so the property keeps its current value.
-            return element.StartBit;
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using App.Hardware;
@@ -67,12 +68,16 @@ namespace NetworkLib.Tests
             CipherHelper.ConfigException openHeader = Assert.Throws<CipherHelper.ConfigException>(
                 () => new CipherHelper.GraphFile(new StringReader("; c\n[a\n")));
             Assert.Equal(2, openHeader.Line());
+
+            CipherHelper.ConfigException entryFirst = Assert.Throws<CipherHelper.ConfigException>(
+                () => new CipherHelper.GraphFile(new StringReader("; c\nk = v\n[a]\n")));
+            Assert.Equal(2, entryFirst.Line());
         }
 
         [Fact]
         public void SectionRowsKeepTheirOrderAndUpdateInPlace()
         {
-            CipherHelper.ReportSection section = new CipherHelper.ReportSection("s");
+            CipherHelper.ReportSection section = new CipherHelper.ReportSection("s", "about s");
             section.SetCell("a", "1", "first");
             section.SetCell("b", "2");
             section.SetCell("a", "3", "again");
@@ -82,6 +87,8 @@ namespace NetworkLib.Tests
             Assert.Equal("3", Row(section, 0).GetValue());
             Assert.Equal("again", Row(section, 0).GetNote());
             Assert.True(section.Contains("b"));
+            section.SetCell("a", "4");
+            Assert.Null(Row(section, 0).GetNote());
 
             section.RemoveRow("a");
             Assert.False(section.Contains("a"));
@@ -105,6 +112,25 @@ namespace NetworkLib.Tests
                 expected = aes.CreateEncryptor(key, iv).TransformFinalBlock(data, 0, data.Length);
             }
             Assert.Equal(expected, new CipherHelper().EncryptBytesWithKey(data, iv, key));
+        }
+
+        [Fact]
+        public void DecryptionGivesThePlainTextBackAndFailuresThrow()
+        {
+            byte[] key = Encoding.ASCII.GetBytes("0123456789abcdef0123456789abcdef");
+            byte[] data = Encoding.UTF8.GetBytes("frame 0x1A3");
+            CipherHelper helper = new CipherHelper();
+            // The key and IV texts come from the hidden string table; this test brings its own.
+            BindingFlags own = BindingFlags.Instance | BindingFlags.NonPublic;
+            typeof(CipherHelper).GetField("primaryHex", own).SetValue(helper, "0123456789abcdef0123456789abcdef");
+            typeof(CipherHelper).GetField("keyHex", own).SetValue(helper, "fedcba9876543210");
+            byte[] encrypted = helper.EncryptBytesWithKey(data, Encoding.ASCII.GetBytes("fedcba9876543210"), key);
+            Assert.Equal(data, helper.DecryptStream(new MemoryStream(encrypted), key, false));
+            Assert.Equal(data, helper.DecryptStreamWithKey(new MemoryStream(encrypted), key, false));
+
+            Assert.ThrowsAny<CryptographicException>(() => helper.DecryptStream(new MemoryStream(new byte[5]), key, false));
+            Assert.ThrowsAny<CryptographicException>(() => helper.DecryptStreamWithSettings(new MemoryStream(new byte[5]), false));
+            Assert.ThrowsAny<CryptographicException>(() => helper.EncryptBytesWithKey(data, new byte[5], key));
         }
 
         [Fact]

@@ -111,6 +111,24 @@ namespace NetworkLib.Tests
         }
 
         [Fact]
+        public void BackwardDragAndDragPastTheEdgeStayOnTheGrid()
+        {
+            using (TestGrid grid = new TestGrid { AllowAdd = true, Size = new Size(400, 400) })
+            {
+                grid.Press(7);
+                grid.Release(4);
+                Section section = Assert.Single(grid.Sections);
+                Assert.Equal(4, section.Start);
+                Assert.Equal(4, section.Length);
+
+                // Cell 79 lies below the grid's bottom edge, under its last column.
+                grid.Press(4);
+                grid.Drag(79);
+                Assert.Equal(60, section.Start);
+            }
+        }
+
+        [Fact]
         public void GridAddsNothingWithoutAllowAdd()
         {
             using (TestGrid grid = new TestGrid { Size = new Size(400, 400) })

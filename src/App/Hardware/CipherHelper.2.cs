@@ -11,131 +11,115 @@ namespace App.Hardware
         [MethodImpl(MethodImplOptions.NoInlining)]
         public byte[] DecryptStream(MemoryStream input, byte[] key, bool useIv)
         {
-            try {
-                string text;
-                text = (string)keyHex;
-                SymmetricAlgorithm algorithm = default(SymmetricAlgorithm);
-                ICryptoTransform transform = default(ICryptoTransform);
+            string text;
+            text = (string)keyHex;
+            SymmetricAlgorithm algorithm = default(SymmetricAlgorithm);
+            ICryptoTransform transform = default(ICryptoTransform);
+            {
+                if (useIv) {
+                    text = (string)ivHex;
+                }
                 {
-                    if (useIv) {
-                        text = (string)ivHex;
+                    byte[] keyBytes = key;
+                    byte[] ivBytes = new byte[text.Length];
+                    for (int i = 0; i < text.Length; i++) {
+                        ivBytes[i] = (byte)text[i];
                     }
-                    {
-                        byte[] keyBytes = key;
-                        byte[] ivBytes = new byte[text.Length];
-                        for (int i = 0; i < text.Length; i++) {
-                            ivBytes[i] = (byte)text[i];
-                        }
-                        algorithm = (SymmetricAlgorithm)CreateAlgorithm();
-                        algorithm.Mode = CipherMode.CBC;
-                        transform = algorithm.CreateEncryptor(keyBytes, ivBytes);
-                    }
-                    MemoryStream output = new MemoryStream();
-                    {
-                        CryptoStream cryptoStream = new CryptoStream(output, transform, CryptoStreamMode.Write);
-                        Byte[] data = input.ToArray();
-                        cryptoStream.Write(data, 0, data.Length);
-                        cryptoStream.FlushFinalBlock();
-                        byte[] result = output.ToArray();
-                        output.Close();
-                        cryptoStream.Close();
-                        return result;
-                    }
+                    algorithm = (SymmetricAlgorithm)CreateAlgorithm();
+                    algorithm.Mode = CipherMode.CBC;
+                    transform = algorithm.CreateDecryptor(keyBytes, ivBytes);
+                }
+                MemoryStream output = new MemoryStream();
+                {
+                    CryptoStream cryptoStream = new CryptoStream(output, transform, CryptoStreamMode.Write);
+                    Byte[] data = input.ToArray();
+                    cryptoStream.Write(data, 0, data.Length);
+                    cryptoStream.FlushFinalBlock();
+                    byte[] result = output.ToArray();
+                    output.Close();
+                    cryptoStream.Close();
+                    return result;
                 }
             }
-            catch {}
-            return new byte[1];
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public byte[] DecryptBytes(byte[] data, byte[] key)
         {
-            try {
-                string text = (string)keyHex;
-                byte[] ivBytes = new byte[text.Length];
-                {
-                    for (int i = 0; i < text.Length; i++) {
-                        ivBytes[i] = (byte)text[i];
-                    }
+            string text = (string)keyHex;
+            byte[] ivBytes = new byte[text.Length];
+            {
+                for (int i = 0; i < text.Length; i++) {
+                    ivBytes[i] = (byte)text[i];
                 }
-                SymmetricAlgorithm algorithm = (SymmetricAlgorithm)CreateAlgorithm();
-                algorithm.Mode = CipherMode.CBC;
-                ICryptoTransform transform = algorithm.CreateDecryptor(key, ivBytes);
-                MemoryStream output = new MemoryStream();
-                CryptoStream cryptoStream = new CryptoStream(output, transform, CryptoStreamMode.Write);
-                byte[] buffer = data;
-                cryptoStream.Write(buffer, 0, buffer.Length);
-                cryptoStream.FlushFinalBlock();
-                byte[] result = output.ToArray();
-                output.Close();
-                cryptoStream.Close();
-                return result;
             }
-            catch {}
-            return new byte[1];
+            SymmetricAlgorithm algorithm = (SymmetricAlgorithm)CreateAlgorithm();
+            algorithm.Mode = CipherMode.CBC;
+            ICryptoTransform transform = algorithm.CreateDecryptor(key, ivBytes);
+            MemoryStream output = new MemoryStream();
+            CryptoStream cryptoStream = new CryptoStream(output, transform, CryptoStreamMode.Write);
+            byte[] buffer = data;
+            cryptoStream.Write(buffer, 0, buffer.Length);
+            cryptoStream.FlushFinalBlock();
+            byte[] result = output.ToArray();
+            output.Close();
+            cryptoStream.Close();
+            return result;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public byte[] EncryptStream(MemoryStream input, byte[] key)
         {
-            try {
-                string text = (string)keyHex;
-                byte[] ivBytes = new byte[text.Length];
-                {
-                    for (int i = 0; i < text.Length; i++) {
-                        ivBytes[i] = (byte)text[i];
-                    }
+            string text = (string)keyHex;
+            byte[] ivBytes = new byte[text.Length];
+            {
+                for (int i = 0; i < text.Length; i++) {
+                    ivBytes[i] = (byte)text[i];
                 }
-                SymmetricAlgorithm algorithm = (SymmetricAlgorithm)CreateAlgorithm();
-                algorithm.Mode = CipherMode.CBC;
-                ICryptoTransform transform = algorithm.CreateEncryptor(key, ivBytes);
-                MemoryStream output = new MemoryStream();
-                CryptoStream cryptoStream = new CryptoStream(output, transform, CryptoStreamMode.Write);
-                byte[] data = input.ToArray();
-                cryptoStream.Write(data, 0, data.Length);
-                cryptoStream.FlushFinalBlock();
-                byte[] result = output.ToArray();
-                output.Close();
-                cryptoStream.Close();
-                return result;
             }
-            catch {}
-            return new byte[1];
+            SymmetricAlgorithm algorithm = (SymmetricAlgorithm)CreateAlgorithm();
+            algorithm.Mode = CipherMode.CBC;
+            ICryptoTransform transform = algorithm.CreateEncryptor(key, ivBytes);
+            MemoryStream output = new MemoryStream();
+            CryptoStream cryptoStream = new CryptoStream(output, transform, CryptoStreamMode.Write);
+            byte[] data = input.ToArray();
+            cryptoStream.Write(data, 0, data.Length);
+            cryptoStream.FlushFinalBlock();
+            byte[] result = output.ToArray();
+            output.Close();
+            cryptoStream.Close();
+            return result;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public MemoryStream CreateCipherStream(MemoryStream input, bool useFallback)
         {
-            try {
-                string keyText = (string)primaryHex;
-                string ivText = (string)keyHex;
-                if (useFallback) {
-                    keyText = (string)fallbackHex;
-                    ivText = (string)ivHex;
-                }
-                byte[] keyBytes = new byte[keyText.Length];
-                for (int i = 0; i < keyText.Length; i++) {
-                    keyBytes[i] = (byte)keyText[i];
-                }
-                byte[] ivBytes = new byte[ivText.Length];
-                {
-                    for (int i = 0; i < ivText.Length; i++) {
-                        ivBytes[i] = (byte)ivText[i];
-                    }
-                }
-                SymmetricAlgorithm algorithm = (SymmetricAlgorithm)CreateAlgorithm();
-                algorithm.Mode = CipherMode.CBC;
-                ICryptoTransform transform = algorithm.CreateEncryptor(keyBytes, ivBytes);
-                MemoryStream output = new MemoryStream();
-                {
-                    CryptoStream cryptoStream = new CryptoStream(output, transform, CryptoStreamMode.Write);
-                    byte[] data = input.ToArray();
-                    cryptoStream.Write(data, 0, data.Length);
-                    cryptoStream.FlushFinalBlock();
-                    output.Close();
-                    cryptoStream.Close();
-                }
-                return output;
+            string keyText = (string)primaryHex;
+            string ivText = (string)keyHex;
+            if (useFallback) {
+                keyText = (string)fallbackHex;
+                ivText = (string)ivHex;
             }
-            catch {}
-            return null;
+            byte[] keyBytes = new byte[keyText.Length];
+            for (int i = 0; i < keyText.Length; i++) {
+                keyBytes[i] = (byte)keyText[i];
+            }
+            byte[] ivBytes = new byte[ivText.Length];
+            {
+                for (int i = 0; i < ivText.Length; i++) {
+                    ivBytes[i] = (byte)ivText[i];
+                }
+            }
+            SymmetricAlgorithm algorithm = (SymmetricAlgorithm)CreateAlgorithm();
+            algorithm.Mode = CipherMode.CBC;
+            ICryptoTransform transform = algorithm.CreateEncryptor(keyBytes, ivBytes);
+            MemoryStream output = new MemoryStream();
+            {
+                CryptoStream cryptoStream = new CryptoStream(output, transform, CryptoStreamMode.Write);
+                byte[] data = input.ToArray();
+                cryptoStream.Write(data, 0, data.Length);
+                cryptoStream.FlushFinalBlock();
+                output.Close();
+                cryptoStream.Close();
+            }
+            return output;
         }
     }
 }

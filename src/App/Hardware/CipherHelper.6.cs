@@ -239,13 +239,17 @@ namespace App.Hardware
             [MethodImpl(MethodImplOptions.NoInlining)]
             public void Save(string path)
             {
-                // The writer is closed only after a successful Save; if Save throws, the file
-                // stays open until the writer is collected.
+                // The writer is closed even when Save throws, so the file is not left open.
                 StreamWriter writer = new StreamWriter(path);
 
-                Save(writer);
-
-                CloseWriter(writer);
+                try
+                {
+                    Save(writer);
+                }
+                finally
+                {
+                    CloseWriter(writer);
+                }
             }
         }
     }

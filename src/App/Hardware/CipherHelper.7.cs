@@ -217,6 +217,11 @@ namespace App.Hardware
 						GraphFile.AddSetting(this.sections, section);
 						break;
 					case CipherHelper.WriteState.Entry:
+						// An entry has no place before the first header.
+						if (section == null)
+						{
+							throw new CipherHelper.ConfigException("An entry comes before any section header.", source);
+						}
 						GraphFile.UpdateSetting(section, GraphFile.ReadSectionName(source), GraphFile.ReadSectionBody(source), GraphFile.ReadSectionText(source));
 						break;
 					case CipherHelper.WriteState.Text:

@@ -83,7 +83,7 @@ namespace App.Hardware
 				{
 					record = (NodeRecord)GetItem(rows, key);
 					SetValue(record, value);
-					SetNote(record, title);
+					SetNote(record, null);
 				}
 				else
 				{

@@ -55,7 +55,7 @@ namespace App.Hardware
                     byte[] contentBytes = (byte[])GetTextBytes(GetTextEncoding(), content);
                     memoryStream.Write(contentBytes, 0, contentBytes.Length);
                     byte[] encBytes = EncryptStream(memoryStream, true);
-                    CreateDirectory(GetDirectoryName(outputPath));
+                    CreateDirectory(GetDirectoryName(Path.GetFullPath(outputPath)));
                     using (System.IO.FileStream fileStream = new System.IO.FileStream(outputPath, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite))
                     {
                         fileStream.Write(encBytes, 0, encBytes.Length);
@@ -136,9 +136,8 @@ namespace App.Hardware
                     catch
                     {
                     }
+                    throw;
                 }
-                byte[] fallback = new byte[1];
-                return (fallback);
             }
 
             public byte[] EncryptBytesWithKey(byte[] data, byte[] iv, byte[] key)
@@ -170,9 +169,8 @@ namespace App.Hardware
                     catch
                     {
                     }
+                    throw;
                 }
-                byte[] fallback = new byte[1];
-                return (fallback);
             }
 
             public byte[] EncryptBytes(byte[] data, bool useFallback)
@@ -208,9 +206,8 @@ namespace App.Hardware
                     catch
                     {
                     }
+                    throw;
                 }
-                byte[] fallback = new byte[1];
-                return (fallback);
             }
 
             public byte[] DecryptStreamWithKey(System.IO.MemoryStream input, byte[] key, bool useFallback)
@@ -225,7 +222,7 @@ namespace App.Hardware
                     for (int j = 0; j < GetLength(ivText); j++) ivBytes[j] = ToByte(GetChar(ivText, j));
                     System.Security.Cryptography.SymmetricAlgorithm algorithm = (System.Security.Cryptography.SymmetricAlgorithm)CreateAlgorithm();
                     SetMode(algorithm, System.Security.Cryptography.CipherMode.CBC);
-                    System.Security.Cryptography.ICryptoTransform transform = (System.Security.Cryptography.ICryptoTransform)CreateEncryptor(algorithm, keyBytes, ivBytes);
+                    System.Security.Cryptography.ICryptoTransform transform = (System.Security.Cryptography.ICryptoTransform)CreateDecryptor(algorithm, keyBytes, ivBytes);
                     System.IO.MemoryStream outputStream = new System.IO.MemoryStream();
                     System.Security.Cryptography.CryptoStream cryptoStream = new System.Security.Cryptography.CryptoStream(outputStream, transform, System.Security.Cryptography.CryptoStreamMode.Write);
                     byte[] inputBytes = (byte[])ToArray(input);
@@ -245,9 +242,8 @@ namespace App.Hardware
                     catch
                     {
                     }
+                    throw;
                 }
-                byte[] fallback = new byte[1];
-                return (fallback);
             }
 
         
@@ -271,33 +267,24 @@ namespace App.Hardware
 
             public byte[] DecryptStreamWithSettings(System.IO.MemoryStream input, bool useFallback)
             {
-
-                try
-                {
-                    string keyText = (String)primaryHex, ivText = (String)keyHex;
-                    if (useFallback) { keyText = (String)fallbackHex; ivText = (String)ivHex; }
-                    byte[] keyBytes = new byte[GetLength(keyText)];
-                    for (int i = 0; i < GetLength(keyText); i++) keyBytes[i] = ToByte(GetChar(keyText, i));
-                    byte[] ivBytes = new byte[GetLength(ivText)];
-                    for (int j = 0; j < GetLength(ivText); j++) ivBytes[j] = ToByte(GetChar(ivText, j));
-                    System.Security.Cryptography.SymmetricAlgorithm algorithm = (System.Security.Cryptography.SymmetricAlgorithm)CreateAlgorithm();
-                    SetMode(algorithm, System.Security.Cryptography.CipherMode.CBC);
-                    System.Security.Cryptography.ICryptoTransform transform = (System.Security.Cryptography.ICryptoTransform)CreateDecryptor(algorithm, keyBytes, ivBytes);
-                    System.IO.MemoryStream outputStream = new System.IO.MemoryStream();
-                    System.Security.Cryptography.CryptoStream cryptoStream = new System.Security.Cryptography.CryptoStream(outputStream, transform, System.Security.Cryptography.CryptoStreamMode.Write);
-                    byte[] inputBytes = (byte[])ToArray(input);
-                    cryptoStream.Write(inputBytes, 0, inputBytes.Length);
-                    FlushFinalBlock(cryptoStream);
-                    byte[] plainBytes = (byte[])ToArray(outputStream);
-                    outputStream.Close();
-                    cryptoStream.Close();
-                    return plainBytes;
-                }
-                catch
-                {
-                }
-                byte[] fallback = new byte[1];
-                return (fallback);
+                string keyText = (String)primaryHex, ivText = (String)keyHex;
+                if (useFallback) { keyText = (String)fallbackHex; ivText = (String)ivHex; }
+                byte[] keyBytes = new byte[GetLength(keyText)];
+                for (int i = 0; i < GetLength(keyText); i++) keyBytes[i] = ToByte(GetChar(keyText, i));
+                byte[] ivBytes = new byte[GetLength(ivText)];
+                for (int j = 0; j < GetLength(ivText); j++) ivBytes[j] = ToByte(GetChar(ivText, j));
+                System.Security.Cryptography.SymmetricAlgorithm algorithm = (System.Security.Cryptography.SymmetricAlgorithm)CreateAlgorithm();
+                SetMode(algorithm, System.Security.Cryptography.CipherMode.CBC);
+                System.Security.Cryptography.ICryptoTransform transform = (System.Security.Cryptography.ICryptoTransform)CreateDecryptor(algorithm, keyBytes, ivBytes);
+                System.IO.MemoryStream outputStream = new System.IO.MemoryStream();
+                System.Security.Cryptography.CryptoStream cryptoStream = new System.Security.Cryptography.CryptoStream(outputStream, transform, System.Security.Cryptography.CryptoStreamMode.Write);
+                byte[] inputBytes = (byte[])ToArray(input);
+                cryptoStream.Write(inputBytes, 0, inputBytes.Length);
+                FlushFinalBlock(cryptoStream);
+                byte[] plainBytes = (byte[])ToArray(outputStream);
+                outputStream.Close();
+                cryptoStream.Close();
+                return plainBytes;
             }
 
         
