@@ -13,74 +13,74 @@ namespace NetworkLib
     public class LogicalEncodingValue : IEncodingValue
     {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private readonly SigType m;
+        private readonly SigType type;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private readonly int n;
+        private readonly int min;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private readonly int p;
+        private readonly int max;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private readonly double q;
+        private readonly double factor;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private readonly double r;
+        private readonly double offset;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private readonly string s;
+        private readonly string unit;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private readonly int t;
+        private readonly int enumValue;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private readonly string u;
+        private readonly string enumDescription;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private readonly ICollection<BusDataElement> v;
+        private readonly ICollection<BusDataElement> signals;
 
         public SigType Type
         {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            get => m;
+            get => type;
         }
 
         public int Min
         {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            get => n;
+            get => min;
         }
 
         public int Max
         {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            get => p;
+            get => max;
         }
 
         public double Factor
         {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            get => q;
+            get => factor;
         }
         public double Offset
         {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            get => r;
+            get => offset;
         }
         public string Unit
         {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            get => s;
+            get => unit;
         }
 
         public int EnumValue
         {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            get => t;
+            get => enumValue;
         }
 
         public string EnumDescription
         {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            get => u;
+            get => enumDescription;
         }
 
         public ICollection<BusDataElement> Signals
         {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            get => v;
+            get => signals;
         }
 
         /// <summary>
@@ -93,22 +93,22 @@ namespace NetworkLib
             // Runs application start-up preparation before any field is set, so a failure there
             // stops construction before a half-built object exists.
             ReportFault();
-            m = SigType.Logical;
+            type = SigType.Logical;
             // Min, Max, Factor and Offset have no meaning for a logical value, so all four are
             // fixed at -1 rather than left at zero, which could pass for a real range or scale.
-            n = -1;
-            p = -1;
-            q = -1D;
-            r = -1D;
+            min = -1;
+            max = -1;
+            factor = -1D;
+            offset = -1D;
             // The unit is an empty string, never null, so callers can print it without a null
             // check.
-            s = "";
+            unit = "";
             // A null or empty description throws ArgumentException, so every value that gets built
             // carries a readable name.
             if (IsEmptyDescription(_description))
                 throw new ArgumentException(global::StringTable.Strings.Get(108), global::StringTable.Strings.Get(190));
-            u = _description;
-            t = _value;
+            enumDescription = _description;
+            enumValue = _value;
         }
 
         /// <summary>
@@ -139,15 +139,15 @@ namespace NetworkLib
         /// instead of counting as empty.
         /// </summary>
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static bool IsEmptyDescription(object e)
+        internal static bool IsEmptyDescription(object description)
         {
-            return string.IsNullOrEmpty((string)e);
+            return string.IsNullOrEmpty((string)description);
         }
 
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object FormatString(object e, object o, object x, object y)
+        internal static object FormatString(object format, object first, object second, object third)
         {
-            return string.Format((string)e, o, x, y);
+            return string.Format((string)format, first, second, third);
         }
 
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
