@@ -19,10 +19,7 @@ namespace NetworkLib
     {
       ulong num = 0UL;
       for (int index = 0; index < length; ++index)
-      {
-        if (index < length)
-          num = num << 1 | 1UL;
-      }
+        num = num << 1 | 1UL;
       return num;
     }
 
@@ -34,8 +31,7 @@ namespace NetworkLib
 
     public ulong Encode(ulong value, int length, int offset, ByteOrder order, ulong message)
     {
-      bool flag = order == ByteOrder.BigEndian;
-      if (flag)
+      if (order == ByteOrder.BigEndian)
         offset = 63 - this.bitReverse(offset) - (length - 1);
       // Bits are only OR-ed in, so the field must already be zero in message (see shield) or old
       // bits stay set.
@@ -106,85 +102,74 @@ namespace NetworkLib
 
     public byte[] Encode(BusDataElement element)
     {
-      int num1;
+      int byteCount;
       if (GetByteOrder(element) == ByteOrder.BigEndian)
       {
         // Big-endian byte count is the distance from the start byte back to the byte holding
         // Offset, plus one.
-        num1 = GetStartBit(element) / 8 - GetOffset(element) / 8 + 1;
+        byteCount = GetStartBit(element) / 8 - GetOffset(element) / 8 + 1;
       }
       else
       {
-        bool flag = GetStartBit(element) % 8 != 0;
-        if (flag)
-          num1 = (GetStartBit(element) + GetLength(element) - 1) / 8 - GetStartBit(element) / 8 + 1;
+        if (GetStartBit(element) % 8 != 0)
+          byteCount = (GetStartBit(element) + GetLength(element) - 1) / 8 - GetStartBit(element) / 8 + 1;
         else
-          num1 = (int) Ceil((double) GetLength(element) / 8.0);
+          byteCount = (int) Ceil(GetLength(element) / 8.0);
       }
-      byte[] data1 = new byte[num1];
-      bool flag1 = GetSignalType(element) != SigType.ASCII;
-      if (flag1)
+      byte[] data = new byte[byteCount];
+      if (GetSignalType(element) != SigType.ASCII)
       {
         // Unlike the ulong Encode, there is no rounding or clamping here; the cast truncates
         // toward zero before masking.
-        ulong data2 = (ulong) ((ToDouble(GetDataValue(element)) - GetPhysicsOffset(element)) / GetResolution(element)) & this.GetMask(GetLength(element));
-        SetRawValue(element, data2);
+        ulong raw = (ulong) ((ToDouble(GetDataValue(element)) - GetPhysicsOffset(element)) / GetResolution(element)) & this.GetMask(GetLength(element));
+        SetRawValue(element, raw);
         int offset = GetOffset(element);
-        bool flag2 = GetByteOrder(element) == ByteOrder.BigEndian;
-        if (flag2)
+        bool bigEndian = GetByteOrder(element) == ByteOrder.BigEndian;
+        if (bigEndian)
           offset = (GetStartBit(element) / 8 + 1) * 8 - 1 - this.bitReverse(offset) - (GetLength(element) - 1);
         // BitConverter gives bytes in machine order, so this reversal assumes a little-endian
         // host.
-        byte[] bytes = (byte[]) ToBytes(data2 << offset % 8);
-        for (int index = 0; index < data1.Length; ++index)
+        byte[] bytes = (byte[]) ToBytes(raw << offset % 8);
+        for (int index = 0; index < data.Length; ++index)
         {
-          if (flag2)
-            data1[data1.Length - 1 - index] = bytes[index];
+          if (bigEndian)
+            data[data.Length - 1 - index] = bytes[index];
           else
-            data1[index] = bytes[index];
+            data[index] = bytes[index];
         }
       }
       else
       {
         // ASCII signals ignore length and layout; the array size is the text length.
-        data1 = (byte[]) EncodeBytes(GetAsciiEncoding(), ToText(GetDataValue(element)));
+        data = (byte[]) EncodeBytes(GetAsciiEncoding(), ToText(GetDataValue(element)));
       }
-      return data1;
+      return data;
     }
 
     public ulong shield(int length, int offset, ByteOrder order, ulong message)
     {
-      ulong num;
-      bool flag = order == ByteOrder.BigEndian;
-      if (flag)
+      if (order == ByteOrder.BigEndian)
         offset = 63 - this.bitReverse(offset) - (length - 1);
       // Clears only this field's bits and keeps the rest, ready for Encode to OR in a new value.
-      num = message & ~(this.GetMask(length) << offset);
-      return num;
+      return message & ~(this.GetMask(length) << offset);
     }
 
     public ulong Decode(int length, int offset, ByteOrder order, ulong message)
     {
-      ulong num;
-      bool flag1 = order == ByteOrder.BigEndian;
-
-      if (flag1)
+      if (order == ByteOrder.BigEndian)
         offset = 63 - this.bitReverse(offset) - (length - 1);
-      num = message >> offset & this.GetMask(length);
-      return num;
+      return message >> offset & this.GetMask(length);
     }
 
     public double Decode(BusDataElement element, ulong message)
     {
       ulong data = this.Decode(GetLength(element), GetOffset(element), GetByteOrder(element), message);
       SetRawValue(element, data);
-      bool flag = GetValueType(element) == ValueType.Signed;
-      if (flag)
+      if (GetValueType(element) == ValueType.Signed)
       {
         double num = GetRawValue(element);
         // Top bit set means negative; e.g. length 8 and raw 253 gives -(256 - 253) = -3.
-        bool flag1 = GetRawValue(element) >= Power(2.0, GetLength(element) - 1);
-        if (flag1)
+        if (GetRawValue(element) >= Power(2.0, GetLength(element) - 1))
           num = -1.0 * (Power(2.0, GetLength(element)) - GetRawValue(element));
         return num * GetResolution(element) + GetPhysicsOffset(element);
       }
@@ -196,27 +181,27 @@ namespace NetworkLib
       byte[] res = null;
       try
       {
-        int num1;
-        bool flag1 = GetByteOrder(element) == ByteOrder.BigEndian;
-        if (flag1)
-          num1 = GetStartBit(element) / 8 - GetOffset(element) / 8 + 1;
+        int byteCount;
+        bool bigEndian = GetByteOrder(element) == ByteOrder.BigEndian;
+        if (bigEndian)
+          byteCount = GetStartBit(element) / 8 - GetOffset(element) / 8 + 1;
         else
-          num1 = (GetStartBit(element) + GetLength(element) - 1) / 8 - GetStartBit(element) / 8 + 1;
-        byte[] numArray1 = new byte[num1];
-        byte[] numArray2 = new byte[num1];
-        for (int index2 = 0; index2 < numArray1.Length; ++index2)
-          numArray1[index2] = data[(flag1 ? GetOffset(element) : GetStartBit(element)) / 8 + index2];
-        if (GetByteOrder(element) == ByteOrder.BigEndian)
+          byteCount = (GetStartBit(element) + GetLength(element) - 1) / 8 - GetStartBit(element) / 8 + 1;
+        byte[] frameBytes = new byte[byteCount];
+        byte[] signalBytes = new byte[byteCount];
+        for (int index = 0; index < frameBytes.Length; ++index)
+          frameBytes[index] = data[(bigEndian ? GetOffset(element) : GetStartBit(element)) / 8 + index];
+        if (bigEndian)
         {
-          for (int index3 = 0; index3 < numArray1.Length; ++index3)
-            numArray2[numArray2.Length - 1 - index3] = numArray1[index3];
+          for (int index = 0; index < frameBytes.Length; ++index)
+            signalBytes[signalBytes.Length - 1 - index] = frameBytes[index];
         }
         else
         {
-          for (int index4 = 0; index4 < numArray1.Length; ++index4)
-            numArray2[index4] = numArray1[index4];
+          for (int index = 0; index < frameBytes.Length; ++index)
+            signalBytes[index] = frameBytes[index];
         }
-        res = numArray2;
+        res = signalBytes;
       }
       catch (Exception)
       {
