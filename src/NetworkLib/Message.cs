@@ -33,8 +33,7 @@ namespace NetworkLib
 
         public uint GetID()
 		{
-			uint num = Convert.ToUInt32(MessageId.Trim(), 16);
-			return num;
+			return Convert.ToUInt32(MessageId.Trim(), 16);
 		}
 		/// <summary>
 		/// The id is kept as the hex text the user typed and is only parsed when GetID is called,

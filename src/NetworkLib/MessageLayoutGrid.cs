@@ -109,9 +109,7 @@ public class MessageLayoutGrid : UserControl
                     column = start % 8;
 
                     // The selected section is drawn wholly red in place of its list colour.
-                    bool selected = SelectedSection == section;
-
-                    if (selected)
+                    if (SelectedSection == section)
                     {
                         e.Graphics.FillRectangle(Brushes.Red, column * width, row * height, width, height);
                     }
@@ -252,9 +250,7 @@ public class MessageLayoutGrid : UserControl
 
             int pos = Math.Min((nRow * 8) + nColumn, 64 - selectedSection.Length);
 
-            bool moved = pos != selectedSection.Start;
-
-            if (!moved)
+            if (pos == selectedSection.Start)
             {
                 return;
             }

@@ -12,17 +12,16 @@ namespace NetworkLib
         }
         public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
         {
-            using (MessageGrid meg = new MessageGrid())
+            using (MessageGrid dialog = new MessageGrid())
             {
                 BusDataElement element = context.Instance as BusDataElement;
                 // The grid opens with default values, not the signal's current start bit or length, so
                 // confirming always overwrites both.
-                bool res = meg.ShowDialog() == DialogResult.OK;
-                if (res)
+                if (dialog.ShowDialog() == DialogResult.OK)
                 {
-                    element.Length = meg.Length;
-                    element.StartBit = meg.StartBit;
-                    return meg.StartBit;
+                    element.Length = dialog.Length;
+                    element.StartBit = dialog.StartBit;
+                    return dialog.StartBit;
                 }
                 // On cancel the stored start bit is returned, so the property keeps its current value.
                 return element.StartBit;
