@@ -16,7 +16,7 @@ namespace App.Hardware
 		[Serializable]
 		internal sealed class ConfigException : SystemException
 		{
-			private object section;
+			private object source;
 
 			/// <summary>
 			/// Stays empty for the (message, inner) constructor, which never assigns it.
@@ -27,9 +27,9 @@ namespace App.Hardware
 			public int Column()
 			{
 				// With no source attached, the column is 0.
-				if (this.section != null)
+				if (this.source != null)
 				{
-					return ((CipherHelper.GraphSource)this.section).GetColumn();
+					return ((CipherHelper.GraphSource)this.source).GetColumn();
 				}
 				return 0;
 			}
@@ -37,10 +37,10 @@ namespace App.Hardware
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			public int Line()
 			{
-				if (this.section != null)
+				if (this.source != null)
 				{
 					// The line comes from the attached source, or 0 when there is none.
-					return ((CipherHelper.GraphSource)this.section).GetLineNumber();
+					return ((CipherHelper.GraphSource)this.source).GetLineNumber();
 				}
 				return 0;
 			}
@@ -52,7 +52,7 @@ namespace App.Hardware
 				{
 					// Without a source, the plain message is returned, with no line or column
 					// added.
-					if (this.section == null)
+					if (this.source == null)
 					{
 						return base.Message;
 					}
@@ -91,7 +91,7 @@ namespace App.Hardware
 			public ConfigException(string message, CipherHelper.GraphSource source) : base(message)
 			{
 				this.detailText = message;
-				this.section = source;
+				this.source = source;
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
@@ -105,12 +105,12 @@ namespace App.Hardware
 				base.GetObjectData(info, context);
 				// Line and column are written only when a source is attached. Otherwise only the
 				// base exception data is stored.
-				if (this.section == null)
+				if (this.source == null)
 				{
 					return;
 				}
-				info.AddValue(StringTable.Strings.Get(3274), ((CipherHelper.GraphSource)this.section).GetLineNumber());
-				info.AddValue(StringTable.Strings.Get(3298), ((CipherHelper.GraphSource)this.section).GetColumn());
+				info.AddValue(StringTable.Strings.Get(3274), ((CipherHelper.GraphSource)this.source).GetLineNumber());
+				info.AddValue(StringTable.Strings.Get(3298), ((CipherHelper.GraphSource)this.source).GetColumn());
 			}
 		}
 
@@ -204,7 +204,7 @@ namespace App.Hardware
 					case CipherHelper.WriteState.Section:
 						inSection = true;
 						// A header whose name FindSetting already resolves is first passed to
-						// Remove2. The new section is added whether or not that happens, so a
+						// Remove. The new section is added whether or not that happens, so a
 						// repeated name never skips the add.
 						if (GraphFile.FindSetting(this.sections, GraphFile.ReadSectionName(source)) != null)
 						{
@@ -372,7 +372,7 @@ namespace App.Hardware
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static void InvokeFlush(object writer)
 			{
-				((CipherHelper.GraphWriter)writer).Close2();
+				((CipherHelper.GraphWriter)writer).Close();
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
@@ -429,13 +429,13 @@ namespace App.Hardware
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static void RegisterSetting(object node, object name)
 			{
-				((CipherHelper.GraphNode)node).Remove2((string)name);
+				((CipherHelper.GraphNode)node).Remove((string)name);
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static void AddSetting(object node, object section)
 			{
-				((CipherHelper.GraphNode)node).Add2((CipherHelper.ReportSection)section);
+				((CipherHelper.GraphNode)node).Add((CipherHelper.ReportSection)section);
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]

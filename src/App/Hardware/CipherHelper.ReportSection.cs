@@ -229,7 +229,7 @@ namespace App.Hardware
 				get { return IsListSynchronized(sections); }
 			}
 
-			public void Add2(ReportSection section)
+			public void Add(ReportSection section)
 			{
 				if (ContainsSection(sections, section))
 				{
@@ -238,7 +238,7 @@ namespace App.Hardware
 				AddSection(sections, GetSectionName(section), section);
 			}
 
-			public void Remove2(string name)
+			public void Remove(string name)
 			{
 				RemoveSection(sections, name);
 			}
@@ -248,7 +248,7 @@ namespace App.Hardware
 				CopySectionsTo(sections, array, index);
 			}
 
-			public void CopyTo3(ReportSection[] array, int index)
+			public void CopyTo(ReportSection[] array, int index)
 			{
 				CopyCollectionTo(sections, array, index);
 			}
@@ -423,7 +423,7 @@ namespace App.Hardware
 				}
 			}
 
-			public void Close2()
+			public void Close()
 			{
 				writer.Close();
 				// The state is marked Closed only after writer.Close returns, so a Close that
@@ -431,7 +431,7 @@ namespace App.Hardware
 				state = WriteState2.Closed;
 			}
 
-			public void Flush2()
+			public void Flush()
 			{
 				writer.Flush();
 			}
@@ -459,7 +459,7 @@ namespace App.Hardware
 
 			public void Dispose()
 			{
-				Close2();
+				Close();
 			}
 
 			public void ThrowIfClosed()
