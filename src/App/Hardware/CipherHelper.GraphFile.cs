@@ -151,7 +151,7 @@ namespace App.Hardware
                 sections = new GraphNode();
                 comments = new ArrayList();
 
-                ParseSection(ReadSection(reader, options));
+                Parse(OpenSource(reader, options));
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -160,7 +160,7 @@ namespace App.Hardware
                 sections = new GraphNode();
                 comments = new ArrayList();
 
-                ParseSection(source);
+                Parse(source);
             }
 
             /// <summary>
@@ -195,7 +195,7 @@ namespace App.Hardware
                     {
                         string comment = (string)CurrentItem(enumerator);
 
-                        InvokeWriteSection(output, comment);
+                        InvokeWriteComment(output, comment);
                     }
                 }
                 finally
@@ -210,9 +210,9 @@ namespace App.Hardware
 
                 for (int i = 0; i < ReadListCount(sections); i++)
                 {
-                    section = (ReportSection)ReadSettingAt(sections, i);
+                    section = (ReportSection)ReadSectionAt(sections, i);
 
-                    InvokeWriteSetting(output, ReadSettingName(section), ReadSettingValue(section));
+                    InvokeWriteSection(output, ReadSectionName(section), ReadSectionComment(section));
 
                     for (int j = 0; j < ReadSettingCount(section); j++)
                     {
@@ -223,17 +223,17 @@ namespace App.Hardware
                         switch (ReadTokenKind(item))
                         {
                             case WriteState.Key:
-                                InvokeWriteSettingIn(output, ReadTokenName(item), ReadTokenValue(item), ReadTokenText(item));
+                                InvokeWriteSetting(output, ReadTokenName(item), ReadTokenValue(item), ReadTokenText(item));
                                 break;
 
                             case WriteState.Empty:
-                                InvokeWriteSection(output, ReadTokenText(item));
+                                InvokeWriteComment(output, ReadTokenText(item));
                                 break;
                         }
                     }
                 }
 
-                InvokeFlush(output);
+                InvokeClose(output);
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]

@@ -184,13 +184,13 @@ namespace App.Hardware
 		internal sealed partial class GraphFile
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			private void ParseSection(CipherHelper.GraphSource source)
+			private void Parse(CipherHelper.GraphSource source)
 			{
 				bool inSection;
 				CipherHelper.ReportSection section;
 				CipherHelper.WriteState state;
-				// Reading is switched off before the first step is pulled.
-				GraphFile.SetSectionReading(source, false);
+				// Comment skipping is switched off before the first step is pulled.
+				GraphFile.SetSkipComments(source, false);
 				// Text lines read before the first header go to this.comments. Once any header has
 				// been seen, they are appended to the current section instead, and this flag never
 				// returns to false.
@@ -198,23 +198,23 @@ namespace App.Hardware
 				section = null;
 				while (GraphFile.HasMoreLines(source))
 				{
-					state = GraphFile.ReadSectionStep(source);
+					state = GraphFile.ReadLineKind(source);
 					switch (state)
 					{
 					case CipherHelper.WriteState.Section:
 						inSection = true;
-						// A header whose name FindSetting already resolves is first passed to
-						// Remove. The new section is added whether or not that happens, so a
+						// A header whose name FindSection already resolves is first passed to
+						// RemoveSection. The new section is added whether or not that happens, so a
 						// repeated name never skips the add.
-						if (GraphFile.FindSetting(this.sections, GraphFile.ReadSectionName(source)) != null)
+						if (GraphFile.FindSection(this.sections, GraphFile.ReadLineName(source)) != null)
 						{
-							GraphFile.RegisterSetting(this.sections, GraphFile.ReadSectionName(source));
+							GraphFile.RemoveSection(this.sections, GraphFile.ReadLineName(source));
 						}
 						// The name is read from the source again rather than kept from the check
 						// above. All three reads happen within the same step, before the next
-						// ReadSectionStep.
-						section = new CipherHelper.ReportSection((string)GraphFile.ReadSectionName(source), (string)GraphFile.ReadSectionText(source));
-						GraphFile.AddSetting(this.sections, section);
+						// ReadLineKind.
+						section = new CipherHelper.ReportSection((string)GraphFile.ReadLineName(source), (string)GraphFile.ReadLineComment(source));
+						GraphFile.AddSection(this.sections, section);
 						break;
 					case CipherHelper.WriteState.Entry:
 						// An entry has no place before the first header.
@@ -222,39 +222,39 @@ namespace App.Hardware
 						{
 							throw new CipherHelper.ConfigException("An entry comes before any section header.", source);
 						}
-						GraphFile.UpdateSetting(section, GraphFile.ReadSectionName(source), GraphFile.ReadSectionBody(source), GraphFile.ReadSectionText(source));
+						GraphFile.UpdateSetting(section, GraphFile.ReadLineName(source), GraphFile.ReadLineValue(source), GraphFile.ReadLineComment(source));
 						break;
 					case CipherHelper.WriteState.Text:
 						if (inSection)
 						{
-							GraphFile.AppendSettingText(section, GraphFile.ReadSectionText(source));
+							GraphFile.AppendSettingText(section, GraphFile.ReadLineComment(source));
 						}
 						else
 						{
-							GraphFile.AddSection(this.comments, GraphFile.ReadSectionText(source));
+							GraphFile.AddComment(this.comments, GraphFile.ReadLineComment(source));
 						}
 						break;
 					}
 				}
 				// This runs only when the loop ends normally. An exception thrown by any step
-				// leaves ResetSection uncalled.
-				GraphFile.ResetSection(source);
+				// leaves CloseSource uncalled.
+				GraphFile.CloseSource(source);
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			private CipherHelper.GraphSource ReadSection(TextReader reader, CipherHelper.ReadOptions options)
+			private CipherHelper.GraphSource OpenSource(TextReader reader, CipherHelper.ReadOptions options)
 			{
 				CipherHelper.GraphSource source = new CipherHelper.GraphSource(reader);
 				switch (options)
 				{
 				case CipherHelper.ReadOptions.SectionsOnly:
-					GraphFile.SetSectionActive(source, false);
-					GraphFile.SetSectionEnded(source, true);
+					GraphFile.SetValueComments(source, false);
+					GraphFile.SetLineContinuation(source, true);
 					break;
 				case CipherHelper.ReadOptions.ColonSeparated:
-					GraphFile.SetSectionActive(source, false);
+					GraphFile.SetValueComments(source, false);
 					// The colon is the only separator given in this mode.
-					GraphFile.SplitByColon(source, new char[]
+					GraphFile.SetSeparators(source, new char[]
 					{
 						':'
 					});
@@ -280,9 +280,9 @@ namespace App.Hardware
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static void InvokeWriteSection(object writer, object name)
+			internal static void InvokeWriteComment(object writer, object text)
 			{
-				((CipherHelper.GraphWriter)writer).WriteComment((string)name);
+				((CipherHelper.GraphWriter)writer).WriteComment((string)text);
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
@@ -298,27 +298,27 @@ namespace App.Hardware
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static object ReadSettingAt(object node, int index)
+			internal static object ReadSectionAt(object node, int index)
 			{
 				return ((CipherHelper.GraphNode)node)[index];
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static object ReadSettingName(object section)
+			internal static object ReadSectionName(object section)
 			{
 				return ((CipherHelper.ReportSection)section).Name;
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static object ReadSettingValue(object section)
+			internal static object ReadSectionComment(object section)
 			{
 				return ((CipherHelper.ReportSection)section).GetComment();
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static void InvokeWriteSetting(object writer, object key, object value)
+			internal static void InvokeWriteSection(object writer, object name, object note)
 			{
-				((CipherHelper.GraphWriter)writer).WriteKeyValue((string)key, (string)value);
+				((CipherHelper.GraphWriter)writer).WriteKeyValue((string)name, (string)note);
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
@@ -352,9 +352,9 @@ namespace App.Hardware
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static void InvokeWriteSettingIn(object writer, object field, object attribute, object value)
+			internal static void InvokeWriteSetting(object writer, object key, object value, object note)
 			{
-				((CipherHelper.GraphWriter)writer).WriteFieldWithAttribute((string)field, (string)attribute, (string)value);
+				((CipherHelper.GraphWriter)writer).WriteFieldWithAttribute((string)key, (string)value, (string)note);
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
@@ -370,7 +370,7 @@ namespace App.Hardware
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static void InvokeFlush(object writer)
+			internal static void InvokeClose(object writer)
 			{
 				((CipherHelper.GraphWriter)writer).Close();
 			}
@@ -382,19 +382,19 @@ namespace App.Hardware
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static void SetSectionReading(object source, bool value)
+			internal static void SetSkipComments(object source, bool value)
 			{
 				((CipherHelper.GraphSource)source).SetSkipComments(value);
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static CipherHelper.WriteState ReadSectionStep(object source)
+			internal static CipherHelper.WriteState ReadLineKind(object source)
 			{
 				return ((CipherHelper.GraphSource)source).GetLineKind();
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static object ReadSectionText(object source)
+			internal static object ReadLineComment(object source)
 			{
 				return ((CipherHelper.GraphSource)source).GetComment();
 			}
@@ -403,7 +403,7 @@ namespace App.Hardware
 			/// Returns the index at which ArrayList stored the item.
 			/// </summary>
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static int AddSection(object list, object item)
+			internal static int AddComment(object list, object item)
 			{
 				return ((ArrayList)list).Add(item);
 			}
@@ -415,31 +415,31 @@ namespace App.Hardware
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static object ReadSectionName(object source)
+			internal static object ReadLineName(object source)
 			{
 				return ((CipherHelper.GraphSource)source).Name;
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static object FindSetting(object node, object name)
+			internal static object FindSection(object node, object name)
 			{
 				return ((CipherHelper.GraphNode)node)[(string)name];
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static void RegisterSetting(object node, object name)
+			internal static void RemoveSection(object node, object name)
 			{
 				((CipherHelper.GraphNode)node).Remove((string)name);
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static void AddSetting(object node, object section)
+			internal static void AddSection(object node, object section)
 			{
 				((CipherHelper.GraphNode)node).Add((CipherHelper.ReportSection)section);
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static object ReadSectionBody(object source)
+			internal static object ReadLineValue(object source)
 			{
 				return ((CipherHelper.GraphSource)source).GetValue();
 			}
@@ -457,25 +457,25 @@ namespace App.Hardware
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static void ResetSection(object source)
+			internal static void CloseSource(object source)
 			{
 				((CipherHelper.GraphSource)source).Close();
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static void SetSectionActive(object source, bool value)
+			internal static void SetValueComments(object source, bool value)
 			{
 				((CipherHelper.GraphSource)source).SetValueComments(value);
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static void SplitByColon(object source, object separators)
+			internal static void SetSeparators(object source, object separators)
 			{
 				((CipherHelper.GraphSource)source).SetSeparators((char[])separators);
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static void SetSectionEnded(object source, bool value)
+			internal static void SetLineContinuation(object source, bool value)
 			{
 				((CipherHelper.GraphSource)source).SetLineContinuation(value);
 			}

@@ -23,7 +23,7 @@ namespace App.Hardware
                 AddPropertyValue(section, item, StringTable.Strings.Get(1202));
                 AddPropertyValue(section, item, StringTable.Strings.Get(1230));
                 AddPropertyValue(section, item, StringTable.Strings.Get(1248));
-                GraphFile.AddSetting(GetSections(report), section);
+                GraphFile.AddSection(GetSections(report), section);
                 // Leaving this break out would add one section per instance and change the report
                 // whenever hardware count differs.
                 break;
@@ -35,7 +35,7 @@ namespace App.Hardware
             {
                 ReportSection section = new ReportSection(StringTable.Strings.Get(1320));
                 AddPropertyValue(section, item, StringTable.Strings.Get(1202));
-                GraphFile.AddSetting(GetSections(report), section);
+                GraphFile.AddSection(GetSections(report), section);
                 break;
             }
 
@@ -47,7 +47,7 @@ namespace App.Hardware
                 AddPropertyValue(section, item, StringTable.Strings.Get(1202));
                 AddPropertyValue(section, item, StringTable.Strings.Get(316));
                 AddPropertyValue(section, item, StringTable.Strings.Get(1390));
-                GraphFile.AddSetting(GetSections(report), section);
+                GraphFile.AddSection(GetSections(report), section);
                 break;
             }
 
