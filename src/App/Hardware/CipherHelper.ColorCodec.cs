@@ -15,22 +15,22 @@ namespace App.Hardware {
         /// Untyped entry point; instance must be a CipherHelper and stream a MemoryStream, or the
         /// casts throw.
         /// </summary>
-        internal static object ApplyStreamTransform(object instance, object stream, bool flag) {
-            return ((CipherHelper)instance).EncryptStream((MemoryStream)stream, flag);
+        internal static object InvokeEncryptStream(object instance, object stream, bool useFallback) {
+            return ((CipherHelper)instance).EncryptStream((MemoryStream)stream, useFallback);
         }
 
-        internal static object Passthrough(object value) {
+        internal static object InvokeBytesToHex(object value) {
             return BytesToHex(value);
         }
 
         /// <summary>
         /// Untyped entry point; key must be a byte array, or the cast throws.
         /// </summary>
-        internal static object ApplyByteTransform(object instance, object stream, object key, bool flag) {
-            return ((CipherHelper)instance).DecryptStreamWithKey((MemoryStream)stream, (byte[])key, flag);
+        internal static object InvokeDecryptStreamWithKey(object instance, object stream, object key, bool useFallback) {
+            return ((CipherHelper)instance).DecryptStreamWithKey((MemoryStream)stream, (byte[])key, useFallback);
         }
 
-        internal static object Forward(object value) {
+        internal static object InvokeComputeSha256Text(object value) {
             return ComputeSha256Text(value);
         }
 
@@ -41,8 +41,8 @@ namespace App.Hardware {
             return Convert.FromBase64String((string)value);
         }
 
-        internal static object ApplyStreamBytes(object instance, object stream, object key, bool flag) {
-            return ((CipherHelper)instance).DecryptStream((MemoryStream)stream, (byte[])key, flag);
+        internal static object InvokeDecryptStream(object instance, object stream, object key, bool useIv) {
+            return ((CipherHelper)instance).DecryptStream((MemoryStream)stream, (byte[])key, useIv);
         }
 
         /// <summary>

@@ -34,7 +34,7 @@ namespace App.Hardware
             {
                 byte[] bytes = ((Encoding)encoding).GetBytes((string)text);
 
-                return (byte[])ComputeHash(bytes);
+                return ComputeHash(bytes);
             }
         }
 

@@ -53,7 +53,7 @@ namespace App.Hardware
 
             // The report is serialized into memory and returned as raw bytes.
             MemoryStream stream = new MemoryStream();
-            StreamWriter writer = new StreamWriter((Stream)stream);
+            StreamWriter writer = new StreamWriter(stream);
             SaveReport(report, writer);
             return stream.ToArray();
         }

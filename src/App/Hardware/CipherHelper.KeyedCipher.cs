@@ -11,8 +11,7 @@ namespace App.Hardware
         [MethodImpl(MethodImplOptions.NoInlining)]
         public byte[] DecryptStream(MemoryStream input, byte[] key, bool useIv)
         {
-            string text;
-            text = (string)keyHex;
+            string text = (string)keyHex;
             SymmetricAlgorithm algorithm = default(SymmetricAlgorithm);
             ICryptoTransform transform = default(ICryptoTransform);
             {
@@ -20,14 +19,13 @@ namespace App.Hardware
                     text = (string)ivHex;
                 }
                 {
-                    byte[] keyBytes = key;
                     byte[] ivBytes = new byte[text.Length];
                     for (int i = 0; i < text.Length; i++) {
                         ivBytes[i] = (byte)text[i];
                     }
                     algorithm = (SymmetricAlgorithm)CreateAlgorithm();
                     algorithm.Mode = CipherMode.CBC;
-                    transform = algorithm.CreateDecryptor(keyBytes, ivBytes);
+                    transform = algorithm.CreateDecryptor(key, ivBytes);
                 }
                 MemoryStream output = new MemoryStream();
                 {
@@ -57,8 +55,7 @@ namespace App.Hardware
             ICryptoTransform transform = algorithm.CreateDecryptor(key, ivBytes);
             MemoryStream output = new MemoryStream();
             CryptoStream cryptoStream = new CryptoStream(output, transform, CryptoStreamMode.Write);
-            byte[] buffer = data;
-            cryptoStream.Write(buffer, 0, buffer.Length);
+            cryptoStream.Write(data, 0, data.Length);
             cryptoStream.FlushFinalBlock();
             byte[] result = output.ToArray();
             output.Close();

@@ -91,10 +91,10 @@ namespace App.Hardware
             {
                 using (System.IO.FileStream fileStream = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read))
                 {
-                    byte[] empBuffer = new byte[fileStream.Length];
-                    fileStream.Read(empBuffer, 0, empBuffer.Length);
+                    byte[] encBuffer = new byte[fileStream.Length];
+                    fileStream.Read(encBuffer, 0, encBuffer.Length);
                     fileStream.Close();
-                    return DecryptBytes(empBuffer, key);
+                    return DecryptBytes(encBuffer, key);
                 }
             }
 
@@ -145,15 +145,12 @@ namespace App.Hardware
                 int stage = 0;
                 try
                 {
-                    byte[] ivBytes = iv;
-                    byte[] keyBytes = key;
                     System.Security.Cryptography.SymmetricAlgorithm algorithm = (System.Security.Cryptography.SymmetricAlgorithm)CreateAlgorithm();
                     SetMode(algorithm, System.Security.Cryptography.CipherMode.CBC);
-                    System.Security.Cryptography.ICryptoTransform transform = (System.Security.Cryptography.ICryptoTransform)CreateEncryptor(algorithm, keyBytes, ivBytes);
+                    System.Security.Cryptography.ICryptoTransform transform = (System.Security.Cryptography.ICryptoTransform)CreateEncryptor(algorithm, key, iv);
                     System.IO.MemoryStream outputStream = new System.IO.MemoryStream();
                     System.Security.Cryptography.CryptoStream cryptoStream = new System.Security.Cryptography.CryptoStream(outputStream, transform, System.Security.Cryptography.CryptoStreamMode.Write);
-                    byte[] inputBytes = data;
-                    cryptoStream.Write(inputBytes, 0, inputBytes.Length);
+                    cryptoStream.Write(data, 0, data.Length);
                     FlushFinalBlock(cryptoStream);
                     byte[] encBytes = (byte[])ToArray(outputStream);
                     outputStream.Close();
@@ -189,8 +186,7 @@ namespace App.Hardware
                     System.Security.Cryptography.ICryptoTransform transform = (System.Security.Cryptography.ICryptoTransform)CreateEncryptor(algorithm, keyBytes, ivBytes);
                     System.IO.MemoryStream outputStream = new System.IO.MemoryStream();
                     System.Security.Cryptography.CryptoStream cryptoStream = new System.Security.Cryptography.CryptoStream(outputStream, transform, System.Security.Cryptography.CryptoStreamMode.Write);
-                    byte[] inputBytes = data;
-                    cryptoStream.Write(inputBytes, 0, inputBytes.Length);
+                    cryptoStream.Write(data, 0, data.Length);
                     FlushFinalBlock(cryptoStream);
                     byte[] encBytes = (byte[])ToArray(outputStream);
                     outputStream.Close();
@@ -217,21 +213,20 @@ namespace App.Hardware
                 {
                     string ivText = (String)keyHex;
                     if (useFallback) ivText = (String)ivHex;
-                    byte[] keyBytes = key;
                     byte[] ivBytes = new byte[GetLength(ivText)];
                     for (int j = 0; j < GetLength(ivText); j++) ivBytes[j] = ToByte(GetChar(ivText, j));
                     System.Security.Cryptography.SymmetricAlgorithm algorithm = (System.Security.Cryptography.SymmetricAlgorithm)CreateAlgorithm();
                     SetMode(algorithm, System.Security.Cryptography.CipherMode.CBC);
-                    System.Security.Cryptography.ICryptoTransform transform = (System.Security.Cryptography.ICryptoTransform)CreateDecryptor(algorithm, keyBytes, ivBytes);
+                    System.Security.Cryptography.ICryptoTransform transform = (System.Security.Cryptography.ICryptoTransform)CreateDecryptor(algorithm, key, ivBytes);
                     System.IO.MemoryStream outputStream = new System.IO.MemoryStream();
                     System.Security.Cryptography.CryptoStream cryptoStream = new System.Security.Cryptography.CryptoStream(outputStream, transform, System.Security.Cryptography.CryptoStreamMode.Write);
                     byte[] inputBytes = (byte[])ToArray(input);
                     cryptoStream.Write(inputBytes, 0, inputBytes.Length);
                     FlushFinalBlock(cryptoStream);
-                    byte[] encBytes = (byte[])ToArray(outputStream);
+                    byte[] plainBytes = (byte[])ToArray(outputStream);
                     outputStream.Close();
                     cryptoStream.Close();
-                    return encBytes;
+                    return plainBytes;
                 }
                 catch (Exception ex)
                 {
